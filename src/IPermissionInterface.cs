@@ -1,0 +1,10 @@
+/*
+ * Grant and deny callbacks, each given the permission request's code.
+ */
+using UnityEngine;
+
+//Permission callback interface
+public interface IPermissionInterface {
+    void onPermissionGranted(string requestCode);
+    void onPermissionDenied(string requestCode);
+}
