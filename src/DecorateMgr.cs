@@ -120,9 +120,9 @@ public class DecorateMgr : MonoBehaviour
 
     private void ContentAnimi()
     {
-        itemlist.parent.PlayMoveX(-500f, 0.5f).OnComplete(() =>
+        MyUtil.PlayMoveX(itemlist.parent, -500f, 0.5f).OnComplete(() =>
         {
-            itemlist.parent.PlayMoveX(3.75f, 0.5f).OnComplete(() =>
+            MyUtil.PlayMoveX(itemlist.parent, 3.75f, 0.5f).OnComplete(() =>
             {
                 MyUtil.PlayRandM(randAudio1);
                 MyUtil.Showobject(mask, false);

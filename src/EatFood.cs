@@ -46,7 +46,7 @@ public class EatFood : MonoBehaviour
         InitHideObj(otherHide);
 
         _capture.ShowObj(false);
-        Texture2D tex = _capture.CaptureTexture2D();
+        Texture2D tex = _capture.CaptureTexture2D(true);
         Sprite sp = _capture.CaptureSprite(tex);
         if (setMenu == true)
         {

@@ -89,7 +89,7 @@ public class FlowerIceStreamStep7 : MonoBehaviour
             {
                 MyUtil.Showobject(mask, false);
                 MyUtil.PlayOnceM("Tools slide in and out");
-                dragSpoon.transform.PlayMoveX(136, 1.25f).OnComplete(()=> 
+                MyUtil.PlayMoveX(dragSpoon.transform, 136, 1.25f).OnComplete(()=> 
                 {
                     HandMove3(new Vector2(137, -114), new Vector2(-161, 294), new Vector2(43, -222));
                     dragSpoon.enabled = true;
@@ -159,7 +159,7 @@ public class FlowerIceStreamStep7 : MonoBehaviour
             MyUtil.PlayOnceM("bling");
             sr.DOLocalMoveY(1200, 2.5f);
             dragSpoon.enabled = false;
-            dragSpoon.transform.PlayMoveX(800, 1.25f).OnComplete(()=> 
+            MyUtil.PlayMoveX(dragSpoon.transform, 800, 1.25f).OnComplete(()=> 
             {
                 MyUtil.Showobject(btnNext, true);
             });

@@ -51,7 +51,7 @@ public class LockItemList : MonoBehaviour
 
     void Start()
     {
-
+        CheckLockState();
     }
 
     void Update()

@@ -141,6 +141,7 @@ public class MiniStoreMgr : MonoBehaviour
         {
             MyUtil.Log("视频解锁");
             AudioManager.Instance.volume = 0;
+            PluginManager.Instance.OnAdsRemoveHandler += OnAdsRemovedHandler;
             bool state = PluginManager.Instance.ShowRewardAdOrShowCrossIfRewardNotReady((itemName, amount, isSkipped) =>
             {
                 OnAdsRewardHandler(itemName, amount, isSkipped);

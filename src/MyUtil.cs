@@ -203,7 +203,7 @@ public class MyUtil : MonoBehaviour
     /// <summary>
     /// 隐藏显示物体
     /// </summary>
-    public static void Showobject( Transform t ,bool show=false)
+    public static void Showobject( Transform t ,bool show=true)
     {
         t.gameObject.SetActive(show);
     }

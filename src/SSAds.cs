@@ -12,6 +12,7 @@ public enum AdType
     AdTypeInterstitialAds = 0xAA2, //interstitialads
     AdTypeRewardedAds = 0xAA4, //rewardedvideoads
     AdTypeNativeAds = 0xAA5, //nativeads
+    BannerAndInterstitialAtOnce = 0xAA6, //banner and interstitial together
     /// <summary>
     /// AdTypeNone is -1, outside the values of the real types.
     /// </summary>

@@ -47,7 +47,7 @@ public class ShopManager : MonoBehaviour
     {
         MyUtil.ShowWinDropDown(transform, () =>
         {
-            MyUtil.StandbyAnimationRotate(itemSells[0], new Vector3(0.0f, 0.0f, 5.0f));
+            MyUtil.StandbyAnimationRotate(itemSells[0], new Vector3(0.0f, 0.0f, 5.0f), 4.0f);
 
             MyUtil.StandbyAnimationScale(itemSells[1], new Vector2(0.95f, 1.0f), true, 4.0f);
 

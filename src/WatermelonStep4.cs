@@ -73,7 +73,7 @@ public class WatermelonStep4 : MonoBehaviour {
         MakeFoodsMgr.instnce.eatFood._capture.ShowObj(false);
         // The capture sits between ShowObj(false) and ShowObj(true), so the hidden objects are
         // left out of the picture only.
-        Texture2D tex = MakeFoodsMgr.instnce.eatFood._capture.CaptureTexture2D();
+        Texture2D tex = MakeFoodsMgr.instnce.eatFood._capture.CaptureTexture2D(true);
         MakeFoodsMgr.instnce.eatFood._capture.ShowObj(true);
         MakeFoodsMgr.instnce.SetMenu(MakeFoodsMgr.instnce.eatFood._capture.CaptureSprite(tex));
 
