@@ -72,6 +72,8 @@ public class GlassicStep3 : MonoBehaviour
 		sugarBowl.transform.localPosition = new Vector3 (600, 80, 0);
 		MyUtil.SetImageAlpha (egg1.transform, 1);
 		MyUtil.SetImageAlpha (egg2.transform, 1);
+		MyUtil.SetRaycastTarget (egg1.transform, true);
+		MyUtil.SetRaycastTarget (egg2.transform, true);
 		StartCoroutine (MyUtil.SetImgNativeSize (egg1.transform, 0.1f));
 		StartCoroutine (MyUtil.SetImgNativeSize (egg2.transform, 0.1f));
 		egg1.transform.localPosition = new Vector3 (600, 0, 0);

@@ -31,6 +31,7 @@ public class GlassicStep5 : MonoBehaviour
 	private Vector3 spoonPos;
 
 	private bool _mixerInBowl, _spoonInBowl;
+	private bool _eventAdded;
 	private float _fps;
 	private float _playAudio;
 
@@ -62,6 +63,9 @@ public class GlassicStep5 : MonoBehaviour
 
 	void AddEvent()
 	{
+		if (_eventAdded)
+			return;
+		_eventAdded = true;
 		dragMixer0.OnBeginDragAction += OnSpoonBeginDrag;
 		dragMixer1.OnBeginDragAction += OnMixerBeginDrag;
 
@@ -97,6 +101,8 @@ public class GlassicStep5 : MonoBehaviour
 
 		spoon.GetComponent<UGUIDrag>().enabled = false;
 		mixer.GetComponent<UGUIDrag>().enabled = false;
+		spoon.GetComponent<BoxCollider2D>().enabled = true;
+		mixer.GetComponent<BoxCollider2D>().enabled = true;
 		HandPromptRoate(false);
 		loading.SetActive(false);
 		imgFill.fillAmount = 0;

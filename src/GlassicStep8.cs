@@ -123,6 +123,8 @@ public class GlassicStep8 : MonoBehaviour
         _sprinkleCheck.IsOnTriggerEnter = false;
         MyUtil.SetRaycastTarget(spice, true);
         MyUtil.SetRaycastTarget(sprinkle, true);
+        spice.GetComponent<UGUIDrag>().enabled = true;
+        sprinkle.GetComponent<UGUIDrag>().enabled = true;
         spice.parent = root[2];
         sprinkle.parent = root[2];
     }

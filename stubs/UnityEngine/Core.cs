@@ -92,7 +92,7 @@ namespace UnityEngine
         internal static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>();
 
         /// <summary>A registered prefab, or a blank placeholder named by its path for art and sound.</summary>
-        public static Object Load(string path) { return Load(path, typeof(GameObject)); }
+        public static Object Load(string path) { return Load(path, path.Contains("/Materials/") ? typeof(Material) : typeof(GameObject)); }
 
         public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 

@@ -1,0 +1,159 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using static UnityEngine.Simulation;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+public class HelperScriptTests : GameTest
+{
+    const string OnceM = "SHAKE5015/Sound/OnceM/", Click = OnceM + "Click button";
+
+    static void Touch(float x, float y, TouchPhase phase)
+    {
+        SetTouches(new Touch { position = new Vector2(x, y), phase = phase });
+        Step();
+    }
+
+    [Fact]
+    public void M5_ButtonControlShakesAndClicksAsDownControlSays()
+    {
+        var onClick = Make("btnNext").AddComponent<ButtonControl>();
+        var onDown = Make("btnHandle").AddComponent<ButtonControl>();
+        onDown.downControl = true;
+        Step();
+        var e = new PointerEventData();
+        onClick.OnPointerDown(e);
+        onDown.OnPointerClick(e);
+        Assert.Empty(Playing());
+        onClick.OnPointerClick(e);
+        onDown.OnPointerDown(e);
+        Assert.Equal(new[] { Click, Click }, Playing());
+        Step(3);
+        Assert.True(onClick.transform.localScale != Vector3.one && onDown.transform.localScale != Vector3.one);
+        Run(0.3f);
+        Assert.True(onClick.transform.localScale == Vector3.one && onDown.transform.localScale == Vector3.one);
+    }
+
+    [Fact]
+    public void M5_CheckTouchEnablesTheDragOnALeftSwipeOnly()
+    {
+        GameObject cone = Make("cone");
+        var drag = cone.AddComponent<UGUIDrag>();
+        drag.enabled = false;
+        cone.AddComponent<CheckTouch>();
+        Touch(400, 400, TouchPhase.Began);
+        Touch(600, 420, TouchPhase.Ended);
+        Assert.False(drag.enabled);
+        Touch(600, 400, TouchPhase.Began);
+        Touch(450, 380, TouchPhase.Ended);
+        Assert.True(drag.enabled);
+    }
+
+    [Fact]
+    public void M5_CheckTriggerRelaysTriggerEnterStayAndExit()
+    {
+        GameObject bowl = Make("bowl");
+        var check = bowl.AddComponent<CheckTrigger>();
+        var spoon = Make("spoon").AddComponent<CircleCollider2D>();
+        bowl.SendMessage("OnTriggerEnter2D", spoon); // no listener yet
+        var seen = new List<string>();
+        check.OnTriggerEnterAction += c => seen.Add("enter " + c.name);
+        check.OnTriggerStayAction += c => seen.Add("stay " + c.name);
+        check.OnTriggerExitAction += c => seen.Add("exit " + c.name);
+        foreach (string m in new[] { "OnTriggerEnter2D", "OnTriggerStay2D", "OnTriggerExit2D" }) bowl.SendMessage(m, spoon);
+        Assert.Equal(new[] { "enter spoon", "stay spoon", "exit spoon" }, seen);
+    }
+
+    [Fact]
+    public void M5_MachineRowDragRaisesTheLoweredMachine()
+    {
+        // The scroll reads only the manager's food id.
+        var mgr = Make("MakeFoodsMgr").AddComponent<MakeFoodsMgr>();
+        mgr.enabled = false;
+        mgr.foodID = 4;
+        var step = Inactive<WatermelonStep3>("Step3");
+        step.machineRoot = Make("machineRoot", step.transform).transform;
+        for (int i = 0; i < 3; i++)
+        {
+            var machine = (Transform)Piece("machine" + i, step.machineRoot, typeof(Transform));
+            Piece("handle", machine, typeof(Transform));
+            Piece("flow", machine, typeof(Transform));
+        }
+        step.watermelonScript = Inactive<Watermelon>("Watermelon");
+        Wire(step);
+        var scroll = Make("Scroll", Make("View", step.transform).transform).AddComponent<ScrollRectIcecreamMachine>();
+        step.gameObject.SetActive(true);
+        Step();
+
+        step.BtnEvent_Machine(2);
+        Run(1);
+        Transform lowered = step.machineRoot.GetChild(2);
+        Assert.Equal(-55, lowered.localPosition.y, 3);
+        scroll.OnBeginDrag(new PointerEventData());
+        Run(1);
+        Assert.Equal(0, lowered.localPosition.y, 3);
+    }
+
+    [Fact]
+    public void M5_ScreenCaptureIsSizedToTheReferenceCanvasOrTheScreen()
+    {
+        var capture = Make("EatFood").AddComponent<ScreenCapture>();
+        GameObject canvas = Make("Canvas");
+        ((RectTransform)canvas.transform).sizeDelta = new Vector2(1334, 750);
+        capture.referenceCanvas = canvas.AddComponent<CanvasScaler>();
+        Texture2D tex = capture.CaptureTexture2D(true);
+        Assert.Equal(new[] { 1334, 750 }, new[] { tex.width, tex.height });
+        capture.referenceCanvas = null;
+        tex = capture.CaptureTexture2D(false);
+        Assert.Equal(new[] { 1024, 768 }, new[] { tex.width, tex.height });
+    }
+
+    [Fact]
+    public void M5_ScreenCaptureRectCapturesItsTargetsIntoThePainter()
+    {
+        GameObject cream = Make("cream");
+        cream.layer = Make("drop", cream.transform).layer = 5;
+        var rect = Inactive<ScreenCaptureRect>("CaptureRect");
+        rect.renderCamera = Camera.main;
+        rect.captureList = new[] { cream.transform };
+        rect.outPutPainter = (RenderTexturePainter)Piece("painter", null, typeof(RenderTexturePainter));
+        rect.gameObject.SetActive(true);
+        Step();
+
+        Texture2D tex = rect.Capture();
+        Assert.Equal(new[] { 50, 50 }, new[] { tex.width, tex.height });
+        Assert.Equal(new[] { 5, 5 }, new[] { cream.layer, cream.transform.GetChild(0).gameObject.layer });
+        Assert.Same(tex, rect.outPutPainter.sourceTexture);
+        float scale = Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
+        rect.Capture();
+        Assert.Equal(scale, rect.outPutPainter.transform.localScale.x, 4);
+        Assert.Equal(1f, rect.CaculateTransparentPercent("cream"));
+    }
+
+    [Fact]
+    public void M5_MyMusicUtilPlaysMusicRandomClickAndOnceMSounds()
+    {
+        var music = Make("Music").AddComponent<MyMusicUtil>();
+        music.PlayBGM("Upbeat", 0.5f);
+        music.PlayRandM("Yummy", 3);
+        music.BtnOnclickAudio(Click, 1, false);
+        Assert.Equal(0.5f, AudioManager.Instance.bgMusicVolume);
+        string[] playing = Playing();
+        Assert.Contains("SHAKE5015/Sound/BGM/Upbeat", playing);
+        Assert.Contains(playing, p => p == "SHAKE5015/Sound/RandM/Yummy1" || p == "SHAKE5015/Sound/RandM/Yummy2");
+        Assert.DoesNotContain(Click, playing);
+        music.BtnOnclickAudio(Click);
+        Assert.Contains(Click, Playing());
+
+        // One OnceM at a time, for the clip's length (1 s here).
+        music.PlayOnceM("Hit");
+        music.PlayOnceM("Pop");
+        Assert.Contains(OnceM + "Hit", Playing());
+        Assert.DoesNotContain(OnceM + "Pop", Playing());
+        Run(1);
+        music.PlayOnceM("Pop");
+        Assert.Contains(OnceM + "Pop", Playing());
+    }
+}
