@@ -60,12 +60,9 @@ public class PluginManager : MonoBehaviour, IIAPInterface, IAdsInterface, IPermi
     // What was asked of the SDK, for tests to read.
     public readonly List<string> purchaseRequests = new List<string>();
     public string lastPurchaseId;
-    public SkuType lastPurchaseSkuType;
     public int restoreRequestCount;
     public int interstitialRewardRequestCount;
     public int rewardAdRequestCount;
-    public int permissionRequestCount;
-    public int networkCheckRequestCount;
 
     void Awake()
     {
@@ -79,7 +76,6 @@ public class PluginManager : MonoBehaviour, IIAPInterface, IAdsInterface, IPermi
     public void PurchaseById(string productId, SkuType skuType)
     {
         lastPurchaseId = productId;
-        lastPurchaseSkuType = skuType;
         purchaseRequests.Add(productId);
     }
 
@@ -108,14 +104,12 @@ public class PluginManager : MonoBehaviour, IIAPInterface, IAdsInterface, IPermi
     /// <summary>Grants at once: OnPermissionAction(true, PermissionRequestCode).</summary>
     public void RequestPermission()
     {
-        permissionRequestCount++;
         onPermissionGranted(PermissionRequestCode);
     }
 
     /// <summary>Calls back with NetworkReadyMessage on the next frame.</summary>
     public void AddNetworkCheckCallBack(Action<string> callback)
     {
-        networkCheckRequestCount++;
         StartCoroutine(NetworkCheckNextFrame(callback));
     }
 

@@ -25,13 +25,9 @@ public class AnalyticsPlugin
 {
     /// <summary>The latest value given for each property.</summary>
     public readonly Dictionary<string, string> userProperties = new Dictionary<string, string>();
-    public string lastPropertyName;
-    public string lastPropertyValue;
 
     public void SetUserProperty(string name, string value)
     {
-        lastPropertyName = name;
-        lastPropertyValue = value;
         if (name != null)
         {
             userProperties[name] = value;
@@ -44,7 +40,6 @@ public class SharePlugin
     /// <summary>Folder the albums are made in.</summary>
     public string saveRoot = Path.Combine(Application.persistentDataPath, "SavedImages");
     public string lastSavedPath;
-    public readonly List<string> savedPaths = new List<string>();
 
     /// <summary>Writes the first length bytes of png to saveRoot/album/timestamp.png.</summary>
     public void SaveImage(string album, byte[] png, int length)
@@ -67,7 +62,6 @@ public class SharePlugin
             fs.Write(png, 0, count);
         }
         lastSavedPath = path;
-        savedPaths.Add(path);
     }
 }
 
