@@ -24,6 +24,9 @@ public abstract class GameTest : IDisposable
         MyUtil.curScene = null;
         MyUtil.fuc = string.Empty;
         ModuleManager.Instance.enteredModules.Clear();
+        // IAPManager is a static singleton: read back the (cleared) saved flags, as a fresh install.
+        IAPManager.GetIAPMgr.InitLockState();
+        IAPManager.GetIAPMgr.unLockTimeDic.Clear();
         var camera = new GameObject("Main Camera") { tag = "MainCamera" };
         camera.AddComponent<Camera>();
     }

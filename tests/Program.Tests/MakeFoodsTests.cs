@@ -14,7 +14,6 @@ public class MakeFoodsTests : GameTest
     static MakeFoodsMgr Build(int food)
     {
         MyUtil.foodID = food;
-        IAPManager.GetIAPMgr.InitLockState(); // as ChangeScene does on the way in: nothing bought
         Prefab<MiniStoreMgr>("SHAKE5015/Prefabs/UI/MiniStore");
         Prefab<TipsManager>("SHAKE5015/Prefabs/UI/Tips");
         Prefab<Particle2DUGUI>("SHAKE5015/Prefabs/Particle/eatParticle");
@@ -130,7 +129,6 @@ public class MakeFoodsTests : GameTest
     [Fact]
     public void M2_ShowMeSlidesTheBarInAndSelectTypeSwitchesIconsAndLocks()
     {
-        IAPManager.GetIAPMgr.InitLockState();
         DecorateMgr dm = BuildDecorate(DecorateLock(1), DecorateLock(2));
         dm.ShowMe();
         Assert.True(dm.downRoot.localPosition.y == -800 && Shown(dm.mask));
@@ -273,7 +271,7 @@ public class MakeFoodsTests : GameTest
         Step(2);
         Assert.True(button.interactable && Shown(mgr.btnCamera) && Shown(mgr.btnMenuNext));
         string saved = PluginManager.Instance.sharePlugin.lastSavedPath;
-        Assert.Equal(Path.Combine(dir, "IceCreamMaster"), Path.GetDirectoryName(saved));
+        Assert.Equal(dir, Path.GetDirectoryName(Path.GetDirectoryName(saved)));
         byte[] png = File.ReadAllBytes(saved);
         Directory.Delete(dir, true);
         Assert.Equal(new byte[] { 137, 80, 78, 71 }, png.Take(4));

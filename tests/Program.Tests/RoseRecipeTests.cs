@@ -313,7 +313,6 @@ public class RoseRecipeTests : GameTest
     public void Step7_ALockedFlavourOpensItsUnlockInsteadOfBeingScooped()
     {
         var s = Step<FlowerIceStreamStep7>(7);
-        IAPManager.GetIAPMgr.InitLockState();
         rose.steps[6].SetActive(true);
         Simulation.Run(5.5f);
         Transform locked = s.listRoot.GetChild(2);

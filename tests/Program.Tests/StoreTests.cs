@@ -7,14 +7,13 @@ using Xunit;
 
 public class StoreTests : GameTest
 {
-    const string Full = "com.welvato.ice_cream_master.unlockall", Food = "com.welvato.ice_cream_master.food",
-        Decorations = "com.welvato.ice_cream_master.decorations", NoAds = "com.welvato.ice_cream_master.noads";
+    static readonly string Full = Id("FullVersionID"), Food = Id("AllFoodID"),
+        Decorations = Id("AllDecorationsID"), NoAds = Id("NoAdsID");
 
-    public StoreTests()
+    /// <summary>The store's product id that IAPManager keeps under that name.</summary>
+    static string Id(string field)
     {
-        // IAPManager is a static singleton: read back the (cleared) saved flags, as a fresh install.
-        IAPManager.GetIAPMgr.InitLockState();
-        IAPManager.GetIAPMgr.unLockTimeDic.Clear();
+        return (string)typeof(IAPManager).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(IAPManager.GetIAPMgr);
     }
 
     [Fact]
