@@ -248,6 +248,10 @@ public class WatermelonStep2 : MonoBehaviour
                     MyUtil.HandPromptMove(handMove, new Vector2(240f, 22f), new Vector2(80f, -213f), 2.5f);
 
                 });
+                for (int i = 0; i < seedInWaterme.Length; i++)
+                {
+                    MyUtil.SetImageAlpha(seedInWaterme[i], 1);
+                }
                 MakeFoodsMgr.instnce.NextmStep();
             });
             MyUtil.Showobject(line, false);

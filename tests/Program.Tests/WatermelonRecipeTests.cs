@@ -100,6 +100,7 @@ public class WatermelonRecipeTests : GameTest
         Assert.Equal("SHAKE5015/MakeFoodsScene/Watermelon/Step2/watermelon2-1", s2.imgWatermelon.GetComponent<Image>().sprite.name);
         Assert.Contains("SHAKE5015/Sound/OnceM/Well done", Playing());
         Assert.True(s2.handMove.gameObject.activeSelf);
+        foreach (Transform slot in s2.seeds) Assert.Equal(1f, slot.GetComponent<Image>().color.a);
     }
 
     [Fact]
