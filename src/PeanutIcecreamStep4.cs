@@ -181,7 +181,7 @@ public class PeanutIcecreamStep4 : MonoBehaviour {
     }
     // 点击巧克力
     public void BtnEvent_Chocolate(Transform t) {
-        if(MakeFoodsMgr.instnce.mStep >= 5 && MakeFoodsMgr.instnce.mStep <= 9) {
+        if(MakeFoodsMgr.instnce.mStep == 5 || MakeFoodsMgr.instnce.mStep == 7 || MakeFoodsMgr.instnce.mStep == 9) {
             MyUtil.Showobject(handClick, false);
             OnClickChocolate(t);
         }

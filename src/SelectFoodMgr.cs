@@ -76,6 +76,7 @@ public class SelectFoodMgr : MonoBehaviour {
 		MyUtil.BtnOnClickAnimation(btnHome.transform);
 		MyUtil.BtnOnclickAudio();
 		MyUtil.selectShowAds = true;
+		fuc = "food1.0_home";
 		MyUtil.ChangeScene(transform,"StartScene","food1.0_home");
 	}
 	public void BtnEvent_OnclickFood(int foodId)
@@ -129,7 +130,6 @@ public class SelectFoodMgr : MonoBehaviour {
 			}
 		}
 
-		// fuc stays empty until a food is tapped.
 		MyUtil.ShowModule(SceneManager.GetActiveScene().name,fuc,MyUtil.selectShowAds,blackMask);
 	}
 }

@@ -201,6 +201,10 @@ public class ClassicRecipeTests : GameTest
         Assert.False(On(s9.ice));
         Assert.Equal(Scene + "Glassic/Step9/off", Art(s9.btnSwitch));
         Assert.False(g.CreamMakeList[3]);
+        Tap(s9.btnSwitch, s9.BtnEvent_Switch);   // switched on again: no earlier check resets it
+        Run(1.5f);
+        Assert.Equal(Scene + "Glassic/Step9/on", Art(s9.btnSwitch));
+        Assert.Equal(0.15f, s9.fill.fillAmount, 2);
     }
 
     [Fact]
@@ -214,7 +218,9 @@ public class ClassicRecipeTests : GameTest
         {
             Run(1.6f);
             Tap(s2.AddMask[id - 5].parent, () => s2.BtnEvent_AddCream(id));
-            Play3(); Play4(); Play5(); Play6(); Play7(); Play8(id == 6); Play9();
+            Play3(); Play4();
+            Assert.False(On(s5.batter));   // the bowl holds milk, not the last flavour's batter
+            Play5(); Play6(); Play7(); Play8(id == 6); Play9();
         }
         Run(1.6f);
         Assert.True(On(s2));

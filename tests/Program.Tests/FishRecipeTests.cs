@@ -173,9 +173,12 @@ public class FishRecipeTests : GameTest
         Simulation.Run(1.5f);
         Assert.True(s6.cutline.gameObject.activeSelf);
         s6.BtnEvent_Scissor();
+        Simulation.Step();
+        s6.scissor.SendMessage("OnTriggerEnter2D", s6.cutPartsRoot.GetChild(0).GetComponent<BoxCollider2D>());
         Simulation.Run(2.5f);
         for (int i = 1; i < 6; i++)
         {
+            Assert.True(s6.cutline.gameObject.activeSelf);   // the tapped edge counts once
             Drag(s6.scissor.GetComponent<UGUIDrag>());
             s6.scissor.SendMessage("OnTriggerEnter2D", s6.cutPartsRoot.GetChild(i).GetComponent<BoxCollider2D>());
             Simulation.Run(2.5f);

@@ -191,13 +191,14 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L6_HomeLoadsTheStartSceneAskingForAnAd()
+    public void L6_HomeLoadsTheStartSceneInTheHomeModuleAskingForAnAd()
     {
         var select = SelectScene();
         Simulation.Run(6);
         select.BtnEvent_Home();
         Simulation.Step(2);
         Assert.Equal("StartScene", ActiveScene);
+        Assert.Equal("food1.0_home", ModuleManager.Instance.lastModuleName);
         Assert.True(ModuleManager.Instance.lastIsShowAd);
         Assert.Equal(new[] { 2722 }, PluginManager.Instance.adsPlugin.requestedAdTypes);
     }

@@ -123,6 +123,10 @@ public class PeanutRecipeTests : GameTest
         Simulation.Run(1.5f);
         foreach (var c in s.chocolate)
         {
+            s.BtnEvent_Chocolate(c.transform);   // still on the plate: taps do nothing
+            s.BtnEvent_Chocolate(c.transform);
+            Simulation.Run(1f);
+            Assert.NotEqual(123f, c.transform.localPosition.y);
             DragOnto(c, s.cheeseInMachine);
             Simulation.Run(0.6f);
             s.BtnEvent_Chocolate(c.transform);

@@ -29,7 +29,11 @@ public class WatermelonRecipeTests : GameTest
         Assert.False(s1.lines[0].gameObject.activeSelf);
         Assert.True(s1.lines[1].gameObject.activeSelf);
         s1.BtnEvent_Knife();
+        Simulation.Step();
+        s1.knife.transform.GetChild(0).SendMessage("OnTriggerEnter2D", s1.lines[1].GetComponent<BoxCollider2D>());
         Simulation.Run(2f);
+        Assert.True(s1.lines[2].gameObject.activeSelf);   // the tap cut one line
+        Assert.False(s1.btnNext.gameObject.activeSelf);
         s1.BtnEvent_Knife();
         Simulation.Run(2f);
         Assert.Contains("SHAKE5015/Sound/OnceM/Cut food", Playing());
