@@ -2,7 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 动态图片: setting url loads that sprite from Resources into the Image beside it
+/// Setting url loads that sprite from Resources into the Image beside it
 /// </summary>
 public class DynamicAsset : MonoBehaviour
 {

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// 屏幕尺寸 in world units, from the main orthographic camera
+/// Screen size in world units, from the main orthographic camera
 /// </summary>
 public static class Native2dScreenUtil
 {

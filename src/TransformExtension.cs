@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Transform 扩展
+/// Transform extensions
 /// </summary>
 public static class TransformExtension
 {

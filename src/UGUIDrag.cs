@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 
 /// <summary>
-/// 拖动: the object follows the pointer, keeping the offset it was grabbed at
+/// The object follows the pointer, keeping the offset it was grabbed at
 /// </summary>
 public class UGUIDrag : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
 {

@@ -3,7 +3,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// 序列帧动画: plays its frames on the Image beside it at FPS
+/// Plays its frames on the Image beside it at FPS
 /// </summary>
 public class UGUISpriteAnimation : MonoBehaviour
 {
@@ -48,7 +48,7 @@ public class UGUISpriteAnimation : MonoBehaviour
         Begin(false);
     }
 
-    // 停止 and back to the first frame
+    // Stops and goes back to the first frame
     public void Stop()
     {
         _playing = false;

@@ -14,11 +14,6 @@ public static class PlayerPrefsX
         return PlayerPrefs.GetInt(key) == 1;
     }
 
-    public static bool GetBool(string key)
-    {
-        return GetBool(key, false);
-    }
-
     public static void SetBool(string key, bool value)
     {
         PlayerPrefs.SetInt(key, value ? 1 : 0);

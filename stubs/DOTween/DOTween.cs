@@ -1,7 +1,7 @@
 // Stand-in for DOTween (tweens) for headless runs: the DOTween static class, the hidden runner
 // that advances every live tween by Time.deltaTime in its Update, and the chained settings and
-// controls (SetDelay, SetLoops, SetEase, SetAutoKill, OnStart, OnUpdate, OnComplete, Append,
-// Play, Pause, Kill, WaitForCompletion). Written for this project; it is not DOTween's code.
+// controls (SetDelay, SetLoops, SetEase, SetAutoKill, OnStart, OnComplete, Append,
+// Play, Pause, Kill). Written for this project; it is not DOTween's code.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -139,13 +139,6 @@ namespace DG.Tweening
             return t;
         }
 
-        /// <summary>Fired each time the tween shows new values.</summary>
-        public static T OnUpdate<T>(this T t, TweenCallback action) where T : Tween
-        {
-            if (t != null && t.active) t.onUpdate = action;
-            return t;
-        }
-
         /// <summary>Fired when the last loop ends (also by Kill(true)).</summary>
         public static T OnComplete<T>(this T t, TweenCallback action) where T : Tween
         {
@@ -184,8 +177,5 @@ namespace DG.Tweening
         {
             if (t != null) t.DoKill(complete);
         }
-
-        /// <summary>For a coroutine: waits until the tween completes or is killed.</summary>
-        public static CustomYieldInstruction WaitForCompletion(this Tween t) { return new TweenCompletionWait(t); }
     }
 }

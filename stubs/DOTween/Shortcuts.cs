@@ -203,9 +203,9 @@ namespace DG.Tweening
 
         // ---- path ----
 
-        /// <summary>Moves from the current local position through the waypoints at an even speed.
-        /// CatmullRom curves through them (resolution points a segment); the mode only matters for
-        /// orientation, which the stand-in leaves alone.</summary>
+        /// <summary>Moves from the current local position through the waypoints at an even speed,
+        /// straight from one to the next; the mode only matters for orientation, which the
+        /// stand-in leaves alone.</summary>
         public static TweenerCore<Vector3, Vector3[], PathOptions> DOLocalPath(this Transform target, Vector3[] path, float duration,
             PathType pathType = PathType.Linear, PathMode pathMode = PathMode.Full3D, int resolution = 10)
         {
@@ -214,26 +214,10 @@ namespace DG.Tweening
                 Vector3 s = target.localPosition;
                 var points = new List<Vector3> { s };
                 foreach (Vector3 p in path ?? new Vector3[0]) points.Add(tw.relative ? s + p : p);
-                if (pathType == PathType.CatmullRom && points.Count > 2) points = CatmullRom(points, Math.Max(1, resolution));
                 float[] lengths = new float[points.Count];
                 for (int i = 1; i < points.Count; i++) lengths[i] = lengths[i - 1] + (points[i] - points[i - 1]).magnitude;
                 return f => target.localPosition = AlongPath(points, lengths, f);
             });
-        }
-
-        static List<Vector3> CatmullRom(List<Vector3> p, int resolution)
-        {
-            var result = new List<Vector3> { p[0] };
-            for (int i = 0; i < p.Count - 1; i++)
-            {
-                Vector3 p0 = p[Math.Max(0, i - 1)], p1 = p[i], p2 = p[i + 1], p3 = p[Math.Min(p.Count - 1, i + 2)];
-                for (int k = 1; k <= resolution; k++)
-                {
-                    float t = (float)k / resolution, t2 = t * t, t3 = t2 * t;
-                    result.Add(0.5f * ((2f * p1) + (p2 - p0) * t + (2f * p0 - 5f * p1 + 4f * p2 - p3) * t2 + (3f * p1 - p0 - 3f * p2 + p3) * t3));
-                }
-            }
-            return result;
         }
 
         static Vector3 AlongPath(List<Vector3> points, float[] lengths, float f)

@@ -59,7 +59,6 @@ public class PluginManager : MonoBehaviour, IIAPInterface, IAdsInterface, IPermi
 
     // What was asked of the SDK, for tests to read.
     public readonly List<string> purchaseRequests = new List<string>();
-    public string lastPurchaseId;
     public int restoreRequestCount;
     public int interstitialRewardRequestCount;
     public int rewardAdRequestCount;
@@ -75,7 +74,6 @@ public class PluginManager : MonoBehaviour, IIAPInterface, IAdsInterface, IPermi
     /// <summary>Records the product asked for; success comes only through OnPurchaseSuccess.</summary>
     public void PurchaseById(string productId, SkuType skuType)
     {
-        lastPurchaseId = productId;
         purchaseRequests.Add(productId);
     }
 
@@ -163,33 +161,14 @@ public class PluginManager : MonoBehaviour, IIAPInterface, IAdsInterface, IPermi
     public void OnSubscriptionStatus(string message) { }
 
     // ---- IAdsInterface: the ad network's callbacks (message: an AdType name or value) ----
-    public void OnAdsWillCollapse(string message)
-    {
-        OnAdsWillRemoveHandler?.Invoke(ParseAdType(message));
-    }
+    public void OnAdsWillCollapse(string message) { }
 
     public void OnAdsCollapsed(string message)
     {
         OnAdsRemoveHandler?.Invoke(ParseAdType(message));
     }
 
-    /// <summary>message: "itemName,amount,isSkipped" (amount defaults to 1, isSkipped to false).</summary>
-    public void OnRewarded(string message)
-    {
-        string[] parts = (message ?? string.Empty).Split(',');
-        string itemName = parts[0].Trim();
-        int amount = 1;
-        bool isSkipped = false;
-        if (parts.Length > 1)
-        {
-            int.TryParse(parts[1].Trim(), out amount);
-        }
-        if (parts.Length > 2)
-        {
-            bool.TryParse(parts[2].Trim(), out isSkipped);
-        }
-        OnAdsRewardHandler?.Invoke(itemName, amount, isSkipped);
-    }
+    public void OnRewarded(string message) { }
 
     public void OnAdsLoaded(string message) { }
     public void OnAdsFailed(string message) { }
@@ -212,8 +191,5 @@ public class PluginManager : MonoBehaviour, IIAPInterface, IAdsInterface, IPermi
         OnPermissionAction?.Invoke(true, requestCode);
     }
 
-    public void onPermissionDenied(string requestCode)
-    {
-        OnPermissionAction?.Invoke(false, requestCode);
-    }
+    public void onPermissionDenied(string requestCode) { }
 }

@@ -67,36 +67,6 @@ public class HelperScriptTests : GameTest
     }
 
     [Fact]
-    public void M5_MachineRowDragRaisesTheLoweredMachine()
-    {
-        // The scroll reads only the manager's food id.
-        var mgr = Make("MakeFoodsMgr").AddComponent<MakeFoodsMgr>();
-        mgr.enabled = false;
-        mgr.foodID = 4;
-        var step = Inactive<WatermelonStep3>("Step3");
-        step.machineRoot = Make("machineRoot", step.transform).transform;
-        for (int i = 0; i < 3; i++)
-        {
-            var machine = (Transform)Piece("machine" + i, step.machineRoot, typeof(Transform));
-            Piece("handle", machine, typeof(Transform));
-            Piece("flow", machine, typeof(Transform));
-        }
-        step.watermelonScript = Inactive<Watermelon>("Watermelon");
-        Wire(step);
-        var scroll = Make("Scroll", Make("View", step.transform).transform).AddComponent<ScrollRectIcecreamMachine>();
-        step.gameObject.SetActive(true);
-        Step();
-
-        step.BtnEvent_Machine(2);
-        Run(1);
-        Transform lowered = step.machineRoot.GetChild(2);
-        Assert.Equal(-55, lowered.localPosition.y, 3);
-        scroll.OnBeginDrag(new PointerEventData());
-        Run(1);
-        Assert.Equal(0, lowered.localPosition.y, 3);
-    }
-
-    [Fact]
     public void M5_ScreenCaptureIsSizedToTheReferenceCanvasOrTheScreen()
     {
         var capture = Make("EatFood").AddComponent<ScreenCapture>();

@@ -67,7 +67,7 @@ public class StoreTests : GameTest
         IAPManager iap = IAPManager.GetIAPMgr;
         iap.BuyAllFood();
         Simulation.Run(1f);
-        Assert.Equal(Food, PluginManager.Instance.lastPurchaseId);
+        Assert.Equal(new[] { Food }, PluginManager.Instance.purchaseRequests);
         Assert.False(iap._unLockAllFood || PlayerPrefs.HasKey(Food));
 
         PluginManager.Instance.OnPurchaseSuccess(Food);
