@@ -32,6 +32,7 @@ public class GlassicStep3 : MonoBehaviour
 	private UGUIDrag _dragMilkBox;
 	private bool _isBeatEgg;
 	private int _beatEggCount;
+	private bool _eventAdded;
 
 	public Transform[] root = new Transform[2];
 	private string _imgPath = "SHAKE5015/MakeFoodsScene/Fish/Step1/";
@@ -55,6 +56,9 @@ public class GlassicStep3 : MonoBehaviour
 
 	void AddEvent ()
 	{
+		if (_eventAdded)
+			return;
+		_eventAdded = true;
 		_dragMilkBox.OnBeginDragAction += OnMilkBoxBeginDrag;
 		_dragMilkBox.OnEndDragAction += OnMilkBoxEndDrag;
 		_milkCheck.OnTriggerEnterAction += OnMilkEnter;
@@ -87,7 +91,7 @@ public class GlassicStep3 : MonoBehaviour
 		spoon.gameObject.SetActive (false);
 		spoon.url = _imgPath + "sugar_spoon0.png";
 		spoon.transform.localPosition = new Vector2 (-130, 170);
-		spoon.transform.localRotation = new Quaternion (0, 0, 0, 0);
+		spoon.transform.localRotation = new Quaternion (0, 0, 0, 1);
 		sugar.gameObject.SetActive (false);
 		sugar.transform.localPosition = new Vector3 (47, -99, 0);
 

@@ -30,6 +30,7 @@ public class GlassicStep4 : MonoBehaviour
 	private UGUIDrag dragButter;
 	private UGUIDrag dragSalt;
 	private CheckTrigger _butterCheck, _saltCheck;
+	private bool _eventAdded;
 
 	public Transform[] root;
 	public Button btnNext;
@@ -52,6 +53,9 @@ public class GlassicStep4 : MonoBehaviour
 
 	private void AddEvent()
 	{
+		if (_eventAdded)
+			return;
+		_eventAdded = true;
 		dragButter.OnBeginDragAction += OnButterBeginDrag;
 		_butterCheck.OnTriggerEnterAction += OnButterTrigger;
 
@@ -75,7 +79,7 @@ public class GlassicStep4 : MonoBehaviour
 		butter.GetComponent<Image>().color = new Color(1, 1, 1, 1);
 
 		salt.transform.localPosition = new Vector2(800, 124);
-		salt.transform.localRotation = new Quaternion(0, 0, 0, 0);
+		salt.transform.localRotation = new Quaternion(0, 0, 0, 1);
 		salt.url = _imgPath + "salt0.png";
 		MyUtil.SetRaycastTarget(salt.transform, true);
 

@@ -142,7 +142,7 @@ public class GlassicStep5 : MonoBehaviour
 		var tweener = handPrompt.transform.DOLocalRotate(new Vector3(0, 0, -100), 1.2f).SetDelay(0.5f)
 			.SetLoops(-1, LoopType.Yoyo);
 		if (!show)
-			tweener.Kill();
+			handPrompt.transform.DOKill();
 	}
 
 	void StarAinmi(GameObject star)

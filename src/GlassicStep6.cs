@@ -17,6 +17,7 @@ public class GlassicStep6 : MonoBehaviour {
 	UGUIDrag _dragSpoon;
 	CheckTrigger _spoonCheck;
 	Sequence _seq;
+	bool _eventAdded;
 
 	int _foodOver = 0;
 	void Start () {
@@ -36,6 +37,9 @@ public class GlassicStep6 : MonoBehaviour {
 	}
 	void AddEvent()
 	{
+		if (_eventAdded)
+			return;
+		_eventAdded = true;
 		_spoonCheck.OnTriggerEnterAction += OnSpoonTrigger;
 		_dragSpoon.OnBeginDragAction += OnSpoonBeginDrag;
 		_dragSpoon.OnDragAction += OnSpoonDrag;

@@ -82,7 +82,7 @@ public class GlassicStep7 : MonoBehaviour {
 	{
 		if (glassic.curCream != null) {
 			for (int i = 0; i < glassic.curCream.Length; i++) {
-				colorBox [i].transform.localRotation = new Quaternion (0, 0, 0, 0);
+				colorBox [i].transform.localRotation = new Quaternion (0, 0, 0, 1);
 				colorBox [i].transform.localPosition = new Vector2 (_colorBoxPosX [i], -279);
 				colorBox [i].url = _imgColorBoxPath + glassic.curCream[i] + "_0.png";
 				colorBox [i].GetComponent<Button> ().interactable = false;

@@ -83,6 +83,7 @@ public class PeanutIcecreamStep1 : MonoBehaviour
         MyUtil.Showobject(arrow2, false);
         MyUtil.Showobject(butterOnSpoon[0], false);
         MyUtil.Showobject(butterOnSpoon[1], false);
+        MyUtil.Showobject(butterOnSpoon[2], false);
 
 
         MyUtil.SetOutPos(sugarBox.transform, 143f, 800f);

@@ -108,7 +108,7 @@ public class PeanutIcecreamStep2 : MonoBehaviour
         }
         else
         {
-            tween.Kill();
+            handPrompt.transform.GetChild(0).DOKill(); // 连同在转的引导动画一起停掉
         }
     }
 

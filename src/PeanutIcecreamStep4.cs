@@ -164,7 +164,7 @@ public class PeanutIcecreamStep4 : MonoBehaviour {
             MyUtil.PlayOnceM("bling", 0, 1);
             btnSwitch.GetComponent<DynamicAsset>().url = _imgPath3 + "button1.png";
             for(int i = 0; i < ices.Length; i++) {
-                ices[i].transform.DOKill();
+                ices[i].DOKill();
                 MyUtil.SetImageAlpha(ices[i].transform, 0);
             }
             MyUtil.Showobject(btnNext, true);
