@@ -191,6 +191,19 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
+    public void R2_6_AfterADragCutTheScissorButtonCutsAnEdgeNotYetCut()
+    {
+        var s6 = Open<FishIceStreamStep6>(Fish(), 5);
+        Simulation.Run(1.5f);
+        Drag(s6.scissor.GetComponent<UGUIDrag>());
+        s6.scissor.SendMessage("OnTriggerEnter2D", s6.cutPartsRoot.GetChild(1).GetComponent<BoxCollider2D>());
+        Simulation.Run(2.5f);
+        s6.BtnEvent_Scissor();
+        Simulation.Run(2.5f);
+        Assert.Equal(0f, s6.cutPartsRoot.GetChild(0).GetComponent<Image>().color.a, 2);
+    }
+
+    [Fact]
     public void R2_7_PickAMachinePullItsHandleDecorateAndEat()
     {
         FishIceCream fish = Fish();
