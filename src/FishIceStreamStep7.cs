@@ -111,6 +111,7 @@ public class FishIceStreamStep7 : MonoBehaviour
     {
         _machineDown[index] = false;
         handle[_nowIndex].GetComponent<Image>().raycastTarget = false;
+        t.DOKill(); // 停掉还在下降的动画
         t.DOLocalMoveY(0, 0.85f).OnComplete((() =>
         {
             MyUtil.Showobject(mask, false);
@@ -142,6 +143,7 @@ public class FishIceStreamStep7 : MonoBehaviour
                 flowCream[index].transform.localScale = new Vector3(1, 0, 1);
                 handle[index].transform.localScale = new Vector3(1, 1, 1);
                 MachineUp(machine[index].transform,index);
+                _nowDown = null;
                 MyUtil.Showobject(btnNext, true);
                 MyUtil.PlayOnceM("Sweet");
                 MyUtil.PlayOnceParticle(particleOver, true, "bling");
@@ -246,7 +248,6 @@ public class FishIceStreamStep7 : MonoBehaviour
             MyUtil.Showobject(btnReset, false);
             Reset();
             MyUtil.PlayOnceM("Click button");
-            MyUtil.PlayOnceM("Fall down");
         }, () =>
         {
             

@@ -103,6 +103,8 @@ public class WatermelonStep3 : MonoBehaviour {
 	void MachineUp(Transform t,int index){
 		_machineDown[index] = false;
 		handle[_nowIndex].GetComponent<Image>().raycastTarget = false;
+		// A drop still running is stopped, so it cannot mark this machine down afterwards.
+		t.DOKill();
 		t.DOLocalMoveY(0,0.85f);
 	}
 	void MachineDown(Transform t,int index){
@@ -132,6 +134,7 @@ public class WatermelonStep3 : MonoBehaviour {
                 flowCream[index].transform.localScale = new Vector3(1, 0, 1);
                 handle[index].transform.localScale = Vector3.one;
                 MachineUp(machine[index].transform, index);
+                _nowDown = null;
                 mask.gameObject.SetActive(false);
 				Finish();
             });

@@ -146,6 +146,25 @@ public class WatermelonRecipeTests : GameTest
     }
 
     [Fact]
+    public void R5_Step3_TappingThePouredMachineAgainLowersItAgain()
+    {
+        Mgr();
+        var melon = Melon(false);
+        var s3 = Step3(melon);
+        melon.steps[2].SetActive(true);
+        Simulation.Run(3.6f);
+        Transform machine = s3.machineRoot.GetChild(2);
+        s3.BtnEvent_Machine(2);
+        Simulation.Run(0.9f);
+        s3.BtnEvent_Handle(2);
+        Simulation.Run(4.2f);
+        Assert.Equal(0f, machine.localPosition.y);
+        s3.BtnEvent_Machine(2);
+        Simulation.Run(0.9f);
+        Assert.Equal(-55f, machine.localPosition.y);
+    }
+
+    [Fact]
     public void R5_Step4_DecoratesCreamAndBoatUnderShipMaskNextTakesTheMenuPictureAndEats()
     {
         var mgr = Mgr();
