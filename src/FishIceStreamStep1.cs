@@ -71,7 +71,7 @@ public class FishIceStreamStep1 : MonoBehaviour
         spoon.gameObject.SetActive(false);
         spoon.url = _imgPath + "sugar_spoon0.png";
         spoon.transform.localPosition = new Vector2(-130f, 170f);
-        spoon.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+        spoon.transform.localRotation = new Quaternion(0f, 0f, 0f, 1f);
 
         sugar.gameObject.SetActive(false);
         sugar.transform.localPosition = new Vector3(47f, -99f, 0f);

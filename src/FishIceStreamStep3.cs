@@ -305,7 +305,7 @@ public class FishIceStreamStep3 : MonoBehaviour
             MyUtil.PlayOnceM("Salt shaker", 0);
             MyUtil.PlayOnceM("Salt shaker", 1);
             //开始抖动
-            var twSalt = salt.transform.DOLocalMoveY(30, 0.6f).SetLoops(4, LoopType.Yoyo);
+            var twSalt = salt.transform.DOLocalMoveY(50, 0.6f).SetLoops(4, LoopType.Yoyo);
             saltFall.SetActive(true);
             twSalt.OnComplete(() => {
                 MyUtil.PlayOnceM("Fabulous");

@@ -147,7 +147,7 @@ public class FishIceStreamStep4 : MonoBehaviour
         handPrompt.SetActive(show);
         var rotate = handPrompt.transform.GetChild(0).DOLocalRotate(new Vector3(0, 0, -100f), 1.2f).SetDelay(0.5f).SetLoops(-1, LoopType.Yoyo);
         if(show) rotate.Play();
-        else rotate.Kill(false);
+        else handPrompt.transform.GetChild(0).DOKill(false); // 连同在转的引导动画一起停掉
     }
 
     // 星星动画：星星由小变大旋转、星星上下浮动

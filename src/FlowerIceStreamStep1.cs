@@ -55,7 +55,7 @@ public class FlowerIceStreamStep1 : MonoBehaviour {
         spoon.gameObject.SetActive(false);
         spoon.url = _imgPath + "sugar_spoon0.png";
         spoon.transform.localPosition = new Vector2(-130f, 170f);
-        spoon.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        spoon.transform.localRotation = new Quaternion(0, 0, 0, 1);
         sugar.gameObject.SetActive(false);
         sugar.transform.localPosition = new Vector3(47f, -99f, 0f);
         btnNext.gameObject.SetActive(false);

@@ -293,7 +293,7 @@ public class FlowerIceStreamStep3 : MonoBehaviour
             MyUtil.PlayOnceM("Salt shaker");  //开始摇盐
             MyUtil.PlayOnceM("Salt shaker",1);  //开始摇盐
 
-            Tweener tw = salt.transform.DOLocalMoveY(30, 0.6f);
+            Tweener tw = salt.transform.DOLocalMoveY(50, 0.6f);
             tw.SetLoops(4, LoopType.Yoyo);  //来回次数
             saltFall.SetActive(true);
             tw.OnComplete(() =>

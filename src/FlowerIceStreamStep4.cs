@@ -133,7 +133,7 @@ public class FlowerIceStreamStep4 : MonoBehaviour
         if (show)
             tweeen.Play();
         else
-            tweeen.Kill(false);
+            handPrompt.transform.GetChild(0).DOKill(false); // 连同在转的引导动画一起停掉
     }
 
     /// <summary>
