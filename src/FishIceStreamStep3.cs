@@ -89,7 +89,7 @@ public class FishIceStreamStep3 : MonoBehaviour
         butter.GetComponent<Image>().color = new Color(1,1,1,1);       //显示黄油
 
         salt.transform.localPosition = new Vector2(800, 124);
-        salt.transform.localRotation = new Quaternion(0,0,0,0);       
+        salt.transform.localRotation = new Quaternion(0,0,0,1);       
         salt.url = _imgPath + "salt0.png";
         saltFall.SetActive(false);          //盐末掉落
 
@@ -97,7 +97,7 @@ public class FishIceStreamStep3 : MonoBehaviour
 
         handPrompt.SetActive(false);
         arrow1.SetActive(false);
-        arrow1.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        arrow1.transform.localRotation = new Quaternion(0, 0, 0, 1);
         arrow2.SetActive(false);
         arrow2.transform.localPosition = new Vector3(152.00f, 47.42f, 0);
         arrow2.transform.localEulerAngles = new Vector3(0, 0, 180);

@@ -129,7 +129,7 @@ public class FishIceStreamStep5 : MonoBehaviour
         }
         else
         {
-            scaleTweener.Kill(false);
+            handPrompt.GetChild(0).DOKill(false); // 连同在转的引导动画一起停掉
         }
     }
     /// <summary>

@@ -82,14 +82,14 @@ public class FlowerIceStreamStep3 : MonoBehaviour
         butter.GetComponent<Image>().color = new Color(1, 1, 1, 1);
 
         salt.transform.localPosition = new Vector2(800, 124);
-        salt.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        salt.transform.localRotation = new Quaternion(0, 0, 0, 1);
         salt.url = _imgPath + "salt0.png";
 
         saltFall.SetActive(false);
         yolk.transform.localPosition = new Vector2(25, -88);
         handPrompt.SetActive(false);
         arrow1.SetActive(false);
-        arrow1.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        arrow1.transform.localRotation = new Quaternion(0, 0, 0, 1);
         arrow2.SetActive(false);
         arrow2.transform.localPosition = new Vector3(152f, 47.42f, 0);
         arrow2.transform.localEulerAngles = new Vector3(0, 0, 180);

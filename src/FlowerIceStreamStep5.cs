@@ -127,7 +127,7 @@ public class FlowerIceStreamStep5 : MonoBehaviour
             tweener.Play();
         }
         else{
-            tweener.Kill(false);
+            handPromptRotate.GetChild(0).DOKill(false); // 连同在转的引导动画一起停掉
         }
     }
     /// <summary>
