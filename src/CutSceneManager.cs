@@ -127,7 +127,7 @@ public class CutSceneManager : MonoBehaviour
 
             //菜单板运动
             _twBoard = board.DOLocalMoveX(-271, 0.6f);
-            _twBoard = board.DOShakeScale(0.65f, 0.9f, 7, 60, true);
+            board.DOShakeScale(0.65f, 0.9f, 7, 60, true);
         });
 
         //场景1的语音讲解

@@ -48,12 +48,15 @@ public class LaunchPic : MonoBehaviour
         }
         else
         {
-            PluginManager.Instance.OnAdsWillRemoveHandler += delegate
+            System.Action<AdType> hidePic = null;
+            hidePic = delegate
             {
+                PluginManager.Instance.OnAdsWillRemoveHandler -= hidePic;
                 kidFood.SetActive(false);
                 shakeIt.SetActive(false);
                 Debug.Log("关闭launchPic");
             };
+            PluginManager.Instance.OnAdsWillRemoveHandler += hidePic;
         }
     }
 

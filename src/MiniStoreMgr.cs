@@ -156,11 +156,19 @@ public class MiniStoreMgr : MonoBehaviour
         {
             MyUtil.Log("广告解锁");
             PluginManager.Instance.ShowInterstitialRewardAd(OnAdsHandle);
-            PluginManager.Instance.OnAdsWillRemoveHandler += (a) =>
-            {
-                BtnEvent_HideStore();
-            };
+            PluginManager.Instance.OnAdsWillRemoveHandler -= OnAdsWillRemoveHandler;
+            PluginManager.Instance.OnAdsWillRemoveHandler += OnAdsWillRemoveHandler;
         }
+    }
+
+    void OnAdsWillRemoveHandler(AdType adType)
+    {
+        BtnEvent_HideStore();
+    }
+
+    void OnDestroy()
+    {
+        PluginManager.Instance.OnAdsWillRemoveHandler -= OnAdsWillRemoveHandler;
     }
 
     void OnAdsHandle(bool s)

@@ -65,7 +65,7 @@ public class MyMusicUtil : MonoBehaviour
     /// <param name="volume"></param>
     public void PlayRandM(string audioPath, int num, float volume = 1)
     {
-        int randm = Random.Range(1, num);
+        int randm = Random.Range(1, num + 1);
         string path = "SHAKE5015/Sound/RandM/" + audioPath + randm;
         AudioManager.Instance.PlaySoundEffect(path, volume, 0, true);
 

@@ -398,14 +398,17 @@ public class MyUtil : MonoBehaviour
             }
             else
             {
-                PluginManager.Instance.OnAdsWillRemoveHandler += delegate (AdType type)
+                System.Action<AdType> hideMask = null;
+                hideMask = delegate (AdType type)
                 {
+                    PluginManager.Instance.OnAdsWillRemoveHandler -= hideMask;
                     if (blackMask != null)
                     {
                         blackMask.gameObject.SetActive(false);
                     }
                     Log("关闭黑屏");
                 };
+                PluginManager.Instance.OnAdsWillRemoveHandler += hideMask;
             }
         }
     }
@@ -443,6 +446,10 @@ public class MyUtil : MonoBehaviour
             MyUtil.Log("正在播放");
             _isPlayOnceM = true;
              AudioManager.Instance.PlaySoundEffect("SHAKE5015/Sound/OnceM/" + audioPath);
+        }
+        else
+        {
+            yield break;
         }
         yield return new WaitForSeconds(duration);
         MyUtil.StopOnceM(audioPath);

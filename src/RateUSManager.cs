@@ -49,7 +49,6 @@ public class RateUSManager : MonoBehaviour
     {
         MyUtil.BtnOnClickAnimation(btnSure);
         MyUtil.BtnOnclickAudio();
-        ShowWin(false);
         MyUtil.Log("确认");
         PluginManager.Instance.internalSDk.rateUs();
         ShowWin(false);

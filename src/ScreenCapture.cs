@@ -94,7 +94,11 @@ public class ScreenCapture : MonoBehaviour
     /// </summary>
     public Texture2D CaptureTexture2D(bool haveUI)
     {
-        return getTexture2d(Capture(haveUI));
+        Texture2D tex = getTexture2d(Capture(haveUI));
+        //拷贝完释放临时rt
+        RenderTexture.active = null;
+        RenderTexture.ReleaseTemporary(_rt);
+        return tex;
     }
 
     /// <summary>

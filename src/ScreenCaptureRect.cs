@@ -81,17 +81,20 @@ public class ScreenCaptureRect : MonoBehaviour
 		for(var i = 0; i < _captureList.Count; i ++)
 		{
 			var target = _captureList[i];
-			// Original layers are saved in list order so the restore loop can match them by index.
-			_captureListLayer.Add(target.gameObject.layer);
+			// Each object's original layer is saved in tree order so the restore loop can match them by index.
+			foreach (Transform t in target.GetComponentsInChildren<Transform>(true))
+				_captureListLayer.Add(t.gameObject.layer);
 			setLayer(target, LayerMask.NameToLayer("food"));
 		}
         Texture2D ret = Test();
 
 
+        int n = 0;
         for (int i = 0; i < _captureList.Count; i++)
         {
             var target = _captureList[i];
-            setLayer(target, _captureListLayer[i]);
+            foreach (Transform t in target.GetComponentsInChildren<Transform>(true))
+                t.gameObject.layer = _captureListLayer[n++];
         }
         return ret;
     }
@@ -190,11 +193,11 @@ public class ScreenCaptureRect : MonoBehaviour
                       new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
             // The rescale multiplies the current scale, so repeating it would compound on every
             // capture; scaleOnce limits it to the first capture after a reset.
-            if (!scaleOnce)
+            foreach (var item in outPutSprites)
             {
-                foreach (var item in outPutSprites)
+                item.sprite = set;
+                if (!scaleOnce)
                 {
-                    item.sprite = set;
                     var scale = item.transform.localScale;
                     scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
                     scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
@@ -219,15 +222,18 @@ public class ScreenCaptureRect : MonoBehaviour
         }
 
 
-        if (outPutPainters != null && !scaleOnce)
+        if (outPutPainters != null)
         {
             foreach (var item in outPutPainters)
             {
                 item.sourceTexture = tex;
-                var scale = item.transform.localScale;
-                scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
-                scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
-                item.transform.localScale = scale;
+                if (!scaleOnce)
+                {
+                    var scale = item.transform.localScale;
+                    scale.x *= Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
+                    scale.y *= Native2dScreenUtil.GetScreenHeight() * 100 / Screen.height;
+                    item.transform.localScale = scale;
+                }
             }
         }
         if (outPutPainter != null)

@@ -152,7 +152,11 @@ public class StartPage : MonoBehaviour {
 		MyUtil.Log ("点击了PrivacyPolicy");
 		MyUtil.BtnOnClickAnimation (fourAngles [2].transform);
 		MyUtil.BtnOnclickAudio ();
+#if UNITY_IOS
+		Application.OpenURL(iosPrivacyUrl);
+#else
 		Application.OpenURL(androidPrivacyUrl);
+#endif
 	}
 	#endregion
 }

@@ -84,21 +84,28 @@ public class HelperScriptTests : GameTest
     public void M5_ScreenCaptureRectCapturesItsTargetsIntoThePainter()
     {
         GameObject cream = Make("cream");
-        cream.layer = Make("drop", cream.transform).layer = 5;
+        cream.layer = 5;
+        Make("drop", cream.transform).layer = 8;
         var rect = Inactive<ScreenCaptureRect>("CaptureRect");
         rect.renderCamera = Camera.main;
         rect.captureList = new[] { cream.transform };
         rect.outPutPainter = (RenderTexturePainter)Piece("painter", null, typeof(RenderTexturePainter));
+        rect.outPutPainters = new[] { (RenderTexturePainter)Piece("painters", null, typeof(RenderTexturePainter)) };
+        rect.outPutSprites = new[] { (SpriteRenderer)Piece("sprites", null, typeof(SpriteRenderer)) };
         rect.gameObject.SetActive(true);
         Step();
 
         Texture2D tex = rect.Capture();
         Assert.Equal(new[] { 50, 50 }, new[] { tex.width, tex.height });
-        Assert.Equal(new[] { 5, 5 }, new[] { cream.layer, cream.transform.GetChild(0).gameObject.layer });
+        Assert.Equal(new[] { 5, 8 }, new[] { cream.layer, cream.transform.GetChild(0).gameObject.layer });
         Assert.Same(tex, rect.outPutPainter.sourceTexture);
         float scale = Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
-        rect.Capture();
+        tex = rect.Capture();
         Assert.Equal(scale, rect.outPutPainter.transform.localScale.x, 4);
+        // A later capture reaches every output too, without rescaling them again.
+        Assert.Same(tex, rect.outPutPainters[0].sourceTexture);
+        Assert.Same(tex, rect.outPutSprites[0].sprite.texture);
+        Assert.Equal(scale, rect.outPutSprites[0].transform.localScale.x, 4);
         Assert.Equal(1f, rect.CaculateTransparentPercent("cream"));
     }
 
