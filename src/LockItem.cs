@@ -68,8 +68,9 @@ public class LockItem : MonoBehaviour
 
     IEnumerator SetIconSize()
     {
-        // The 50x60 size for decoration locks is applied a quarter second after Start.
-        yield return new WaitForSeconds(0.25f);
+        // The 50x60 size for decoration locks is applied a quarter second after the native-size
+        // reset at 0.5 s, so that reset does not undo it.
+        yield return new WaitForSeconds(0.75f);
         icon.transform.GetComponent<RectTransform>().sizeDelta= new Vector2(50, 60);
 
     }

@@ -49,6 +49,7 @@ public class MiniStoreMgr : MonoBehaviour
     /// </summary>
     public void BtnEvent_HideStore()
     {
+        PluginManager.Instance.OnAdsWillRemoveHandler -= OnAdsWillRemoveHandler;
         MyUtil.BtnOnClickAnimation(btnClose);
         MyUtil.ShowWinDropDown(transform, null, delegate
         {
@@ -73,6 +74,7 @@ public class MiniStoreMgr : MonoBehaviour
     /// </summary>
     public void BtnEvent_OpenShop()
     {
+        PluginManager.Instance.OnAdsWillRemoveHandler -= OnAdsWillRemoveHandler;
         MyUtil.ShowWinDropDown(transform, null, delegate
         {
             MyUtil.isMiniStoreLoad = false;
@@ -164,11 +166,6 @@ public class MiniStoreMgr : MonoBehaviour
     void OnAdsWillRemoveHandler(AdType adType)
     {
         BtnEvent_HideStore();
-    }
-
-    void OnDestroy()
-    {
-        PluginManager.Instance.OnAdsWillRemoveHandler -= OnAdsWillRemoveHandler;
     }
 
     void OnAdsHandle(bool s)

@@ -47,13 +47,14 @@ public class MyMusicUtil : MonoBehaviour
             _isPlayOnceM = true;
             AudioClip clip = Resources.Load<AudioClip>("SHAKE5015/Sound/OnceM/" + audioPath);
             AudioManager.Instance.PlaySoundEffect("SHAKE5015/Sound/OnceM/" + audioPath, volume, delay, true);
-            StartCoroutine(OneMPlayOver(clip));
+            StartCoroutine(OneMPlayOver(clip, delay));
         }
     }
 
-    public IEnumerator OneMPlayOver(AudioClip clip)
+    public IEnumerator OneMPlayOver(AudioClip clip, float delay = 0)
     {
-        yield return new WaitForSeconds(clip.length);
+        // 从延迟后开始计时；未加载到的音效不计时长
+        yield return new WaitForSeconds(delay + (clip != null ? clip.length : 0));
         _isPlayOnceM = false;
     }
 

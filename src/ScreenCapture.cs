@@ -71,8 +71,10 @@ public class ScreenCapture : MonoBehaviour
             //相机投影赋值
             _cam.orthographic = Camera.main.orthographic;
             _cam.orthographicSize = Camera.main.orthographicSize;
+            _cam.fieldOfView = Camera.main.fieldOfView;
 
             _cam.transform.position = Camera.main.transform.position;
+            _cam.transform.rotation = Camera.main.transform.rotation;
             //渲染到临时rt
             _cam.targetTexture = _rt;
 

@@ -4,8 +4,8 @@
  * screen-sized texture cleared to transparent, reads a rectangle, then restores the original
  * layers. The rectangle comes from two marker children of m_camereZone, or from a box centred on
  * this object's screen position. The texture is also pushed to the output sprites and painters,
- * whose scale is adjusted once per target set. CaculateTransparentPercent counts opaque pixels
- * against a per-key baseline.
+ * whose scale is adjusted once per target set; the previous capture's texture and sprites are
+ * destroyed. CaculateTransparentPercent counts opaque pixels against a per-key baseline.
  */
 using System.Collections.Generic;
 using System.Linq;
@@ -49,6 +49,11 @@ public class ScreenCaptureRect : MonoBehaviour
 	/// </summary>
 	protected Dictionary<string, int> _alphaDic = new Dictionary<string, int>();
 
+	/// <summary>
+	/// The last capture's texture and sprites, destroyed when the next capture replaces them.
+	/// </summary>
+	protected List<Object> _lastCapture = new List<Object>();
+
 	void Start()
 	{
 		if(captureList != null)
@@ -83,7 +88,9 @@ public class ScreenCaptureRect : MonoBehaviour
 			var target = _captureList[i];
 			// Each object's original layer is saved in tree order so the restore loop can match them by index.
 			foreach (Transform t in target.GetComponentsInChildren<Transform>(true))
+			{
 				_captureListLayer.Add(t.gameObject.layer);
+			}
 			setLayer(target, LayerMask.NameToLayer("food"));
 		}
         Texture2D ret = Test();
@@ -94,7 +101,9 @@ public class ScreenCaptureRect : MonoBehaviour
         {
             var target = _captureList[i];
             foreach (Transform t in target.GetComponentsInChildren<Transform>(true))
+            {
                 t.gameObject.layer = _captureListLayer[n++];
+            }
         }
         return ret;
     }
@@ -185,12 +194,19 @@ public class ScreenCaptureRect : MonoBehaviour
         }
 
         Texture2D tex = CaptureCamera(renderCamera, rect);
+        foreach (var item in _lastCapture)
+        {
+            Destroy(item);
+        }
+        _lastCapture.Clear();
+        _lastCapture.Add(tex);
 
         if (outPutSprites != null)
         {
             // Creates a new sprite each call, with a centred pivot and 100 pixels per unit.
             Sprite set = Sprite.Create(tex,
                       new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
+            _lastCapture.Add(set);
             // The rescale multiplies the current scale, so repeating it would compound on every
             // capture; scaleOnce limits it to the first capture after a reset.
             foreach (var item in outPutSprites)
@@ -210,6 +226,7 @@ public class ScreenCaptureRect : MonoBehaviour
         {
             Sprite set = Sprite.Create(tex,
                       new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
+            _lastCapture.Add(set);
             outPutSprite.sprite = set;
             if (!scaleOnce)
             {

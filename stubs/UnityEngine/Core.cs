@@ -256,6 +256,7 @@ namespace UnityEngine
     {
         public bool orthographic = true;
         public float orthographicSize = 5;
+        public float fieldOfView = 60;
         public RenderTexture targetTexture;
         public CameraClearFlags clearFlags;
         public Color backgroundColor;

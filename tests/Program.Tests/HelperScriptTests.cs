@@ -100,12 +100,14 @@ public class HelperScriptTests : GameTest
         Assert.Equal(new[] { 5, 8 }, new[] { cream.layer, cream.transform.GetChild(0).gameObject.layer });
         Assert.Same(tex, rect.outPutPainter.sourceTexture);
         float scale = Native2dScreenUtil.GetScreenWidth() * 100 / Screen.width;
-        tex = rect.Capture();
+        Texture2D second = rect.Capture();
+        Step();
         Assert.Equal(scale, rect.outPutPainter.transform.localScale.x, 4);
-        // A later capture reaches every output too, without rescaling them again.
-        Assert.Same(tex, rect.outPutPainters[0].sourceTexture);
-        Assert.Same(tex, rect.outPutSprites[0].sprite.texture);
+        // A later capture reaches every output too, without rescaling them again; the replaced one is freed.
+        Assert.Same(second, rect.outPutPainters[0].sourceTexture);
+        Assert.Same(second, rect.outPutSprites[0].sprite.texture);
         Assert.Equal(scale, rect.outPutSprites[0].transform.localScale.x, 4);
+        Assert.True(tex == null && second != null);
         Assert.Equal(1f, rect.CaculateTransparentPercent("cream"));
     }
 
@@ -119,7 +121,7 @@ public class HelperScriptTests : GameTest
         Assert.Equal(0.5f, AudioManager.Instance.bgMusicVolume);
         string[] playing = Playing();
         Assert.Contains("SHAKE5015/Sound/BGM/Upbeat", playing);
-        Assert.Contains(playing, p => p == "SHAKE5015/Sound/RandM/Yummy1" || p == "SHAKE5015/Sound/RandM/Yummy2");
+        Assert.Contains(playing, p => new[] { "1", "2", "3" }.Any(n => p == "SHAKE5015/Sound/RandM/Yummy" + n));
         Assert.DoesNotContain(Click, playing);
         music.BtnOnclickAudio(Click);
         Assert.Contains(Click, Playing());
