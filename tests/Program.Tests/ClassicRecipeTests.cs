@@ -4,8 +4,8 @@ using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
-// Job R1: the classic recipe, GlassicStep1-9, each step played through its handlers, drags and
-// trigger messages; and gaps C5: a second flavour completes as the first did.
+// The classic recipe, GlassicStep1-9, each step played through its handlers, drags and trigger
+// messages; and a second flavour completes as the first did.
 public class ClassicRecipeTests : GameTest
 {
     const string Scene = "SHAKE5015/MakeFoodsScene/";
@@ -208,7 +208,7 @@ public class ClassicRecipeTests : GameTest
     }
 
     [Fact]
-    public void C5_ASecondFlavourCompletesAsTheFirstDid()
+    public void ASecondFlavourCompletesAsTheFirstDid()
     {
         Build();
         s1.BtnEvent_SelCone(0);

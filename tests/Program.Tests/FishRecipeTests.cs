@@ -9,7 +9,7 @@ public class FishRecipeTests : GameTest
     const string Img = "SHAKE5015/MakeFoodsScene/Fish/";
 
     [Fact]
-    public void R2_1_SugarThenTwoEggsOneAtATimeGoIntoTheBowlAndNextOpensStep2()
+    public void Step1_SugarThenTwoEggsOneAtATimeGoIntoTheBowlAndNextOpensStep2()
     {
         FishIceCream fish = Fish();
         var s1 = Open<FishIceStreamStep1>(fish, 0);
@@ -37,7 +37,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_2_ScoopedFlourReachesTheSieveAndTappingTheSieveSiftsIt()
+    public void Step2_ScoopedFlourReachesTheSieveAndTappingTheSieveSiftsIt()
     {
         FishIceCream fish = Fish();
         var s2 = Open<FishIceStreamStep2>(fish, 1);
@@ -62,7 +62,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_3_KettlePoursButterIsTappedFiveTimesAndSaltIsShaken()
+    public void Step3_KettlePoursButterIsTappedFiveTimesAndSaltIsShaken()
     {
         FishIceCream fish = Fish();
         var s3 = Open<FishIceStreamStep3>(fish, 2);
@@ -94,7 +94,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_4_TheMixerStirsOnceASecondInTheBowlUntilTheBarIsFull()
+    public void Step4_TheMixerStirsOnceASecondInTheBowlUntilTheBarIsFull()
     {
         FishIceCream fish = Fish();
         var s4 = Open<FishIceStreamStep4>(fish, 3);
@@ -116,7 +116,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_4_TheWhiskStirsOnlyWhileItIsMovedInTheBowl()
+    public void Step4_TheWhiskStirsOnlyWhileItIsMovedInTheBowl()
     {
         var s4 = Open<FishIceStreamStep4>(Fish(), 3);
         Simulation.Run(2f);
@@ -135,7 +135,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_5_SprayGreasesBothHalvesTheSpoonPoursIntoBothAndItBakesTenSeconds()
+    public void Step5_SprayGreasesBothHalvesTheSpoonPoursIntoBothAndItBakesTenSeconds()
     {
         FishIceCream fish = Fish();
         var s5 = Open<FishIceStreamStep5>(fish, 4);
@@ -166,7 +166,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_6_ScissorsTrimTheSixEdgesOneByTapAndFiveByDrag()
+    public void Step6_ScissorsTrimTheSixEdgesOneByTapAndFiveByDrag()
     {
         FishIceCream fish = Fish();
         var s6 = Open<FishIceStreamStep6>(fish, 5);
@@ -191,7 +191,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_6_AfterADragCutTheScissorButtonCutsAnEdgeNotYetCut()
+    public void Step6_AfterADragCutTheScissorButtonCutsAnEdgeNotYetCut()
     {
         var s6 = Open<FishIceStreamStep6>(Fish(), 5);
         Simulation.Run(1.5f);
@@ -204,7 +204,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_7_PickAMachinePullItsHandleDecorateAndEat()
+    public void Step7_PickAMachinePullItsHandleDecorateAndEat()
     {
         FishIceCream fish = Fish();
         var s7 = Open<FishIceStreamStep7>(fish, 6);
@@ -235,7 +235,7 @@ public class FishRecipeTests : GameTest
     }
 
     [Fact]
-    public void R2_7_DraggingTheMachineRowRaisesThePickedMachineSoItCanBePickedAgain()
+    public void Step7_DraggingTheMachineRowRaisesThePickedMachineSoItCanBePickedAgain()
     {
         FishIceCream fish = Fish();
         var s7 = Open<FishIceStreamStep7>(fish, 6);
@@ -253,7 +253,7 @@ public class FishRecipeTests : GameTest
         Assert.Equal(-55f, machine.localPosition.y, 1);
     }
 
-    // The MakeFoods manager as the scene holds it for the fish (its own set-up, job M1, is off),
+    // The MakeFoods manager as the scene holds it for the fish (its own set-up is off),
     // with the decorate panel (hidden) and the eat part.
     static MakeFoodsMgr Manager()
     {

@@ -17,7 +17,7 @@ public class HelperScriptTests : GameTest
     }
 
     [Fact]
-    public void M5_ButtonControlShakesAndClicksAsDownControlSays()
+    public void ButtonControlShakesAndClicksAsDownControlSays()
     {
         var onClick = Make("btnNext").AddComponent<ButtonControl>();
         var onDown = Make("btnHandle").AddComponent<ButtonControl>();
@@ -37,7 +37,7 @@ public class HelperScriptTests : GameTest
     }
 
     [Fact]
-    public void M5_CheckTouchEnablesTheDragOnALeftSwipeOnly()
+    public void CheckTouchEnablesTheDragOnALeftSwipeOnly()
     {
         GameObject cone = Make("cone");
         var drag = cone.AddComponent<UGUIDrag>();
@@ -52,7 +52,7 @@ public class HelperScriptTests : GameTest
     }
 
     [Fact]
-    public void M5_CheckTriggerRelaysTriggerEnterStayAndExit()
+    public void CheckTriggerRelaysTriggerEnterStayAndExit()
     {
         GameObject bowl = Make("bowl");
         var check = bowl.AddComponent<CheckTrigger>();
@@ -67,7 +67,7 @@ public class HelperScriptTests : GameTest
     }
 
     [Fact]
-    public void M5_ScreenCaptureIsSizedToTheReferenceCanvasOrTheScreen()
+    public void ScreenCaptureIsSizedToTheReferenceCanvasOrTheScreen()
     {
         var capture = Make("EatFood").AddComponent<ScreenCapture>();
         GameObject canvas = Make("Canvas");
@@ -81,7 +81,7 @@ public class HelperScriptTests : GameTest
     }
 
     [Fact]
-    public void M5_ScreenCaptureRectCapturesItsTargetsIntoThePainter()
+    public void ScreenCaptureRectCapturesItsTargetsIntoThePainter()
     {
         GameObject cream = Make("cream");
         cream.layer = 5;
@@ -112,7 +112,7 @@ public class HelperScriptTests : GameTest
     }
 
     [Fact]
-    public void M5_MyMusicUtilPlaysMusicRandomClickAndOnceMSounds()
+    public void MyMusicUtilPlaysMusicRandomClickAndOnceMSounds()
     {
         var music = Make("Music").AddComponent<MyMusicUtil>();
         music.PlayBGM("Upbeat", 0.5f);

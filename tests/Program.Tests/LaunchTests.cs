@@ -4,7 +4,7 @@ using Xunit;
 public class LaunchTests : GameTest
 {
     [Fact]
-    public void L1_LauncherPlaysItsSoundsAndLoadsTheStartScene4SecondsAfterTheNetworkCheck()
+    public void LauncherPlaysItsSoundsAndLoadsTheStartScene4SecondsAfterTheNetworkCheck()
     {
         var launcher = Inactive<ShakeLauncher>("ShakeLauncher");
         launcher.shakeIt = Make("shakeIt");
@@ -28,7 +28,7 @@ public class LaunchTests : GameTest
     }
 
     [Fact]
-    public void L2_LaunchPictureShowsOnTheNativeMessageAndHidesAfterTwoSecondsWithoutAnAd()
+    public void LaunchPictureShowsOnTheNativeMessageAndHidesAfterTwoSecondsWithoutAnAd()
     {
         var pic = Inactive<LaunchPic>("LaunchPic");
         pic.shakeIt = Make("shakeIt");

@@ -91,7 +91,7 @@ public class MakeFoodsTests : GameTest
     static string SpriteOf(Component c) { return c.GetComponent<Image>().sprite.name; }
 
     [Fact]
-    public void M1_StartShowsOnlyTheChosenFoodAndPlaysItsMusic()
+    public void StartShowsOnlyTheChosenFoodAndPlaysItsMusic()
     {
         var mgr = Build(0);
         Assert.Equal(new[] { true, false, false, false, false }, mgr.FoodList.Select(f => f.activeSelf));
@@ -101,7 +101,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M1_ALockedFoodOpensTheMiniStore()
+    public void ALockedFoodOpensTheMiniStore()
     {
         var mgr = Build(3);
         Assert.Contains("SHAKE5015/Sound/BGM/Children morning ukulele", Playing());
@@ -111,7 +111,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M1_HomeAsksAndOnOkLoadsSelectScene()
+    public void HomeAsksAndOnOkLoadsSelectScene()
     {
         var mgr = Build(0);
         mgr.BtnEvent_Home();
@@ -127,7 +127,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M2_ShowMeSlidesTheBarInAndSelectTypeSwitchesIconsAndLocks()
+    public void ShowMeSlidesTheBarInAndSelectTypeSwitchesIconsAndLocks()
     {
         DecorateMgr dm = BuildDecorate(DecorateLock(1), DecorateLock(2));
         dm.ShowMe();
@@ -153,7 +153,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M2_SelectedItemIsPlacedAtTheTouchAndReset()
+    public void SelectedItemIsPlacedAtTheTouchAndReset()
     {
         DecorateMgr dm = BuildDecorate();
         dm.ShowMe();
@@ -172,7 +172,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M2_CandyTwelveIsTwoHalvesAndSprinklesFallAsThreeToFive()
+    public void CandyTwelveIsTwoHalvesAndSprinklesFallAsThreeToFive()
     {
         DecorateMgr dm = BuildDecorate();
         dm.ShowMe();
@@ -191,7 +191,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M3_ScreenshotToEatReadiesTheBiteAndSetsTheMenuFrame()
+    public void ScreenshotToEatReadiesTheBiteAndSetsTheMenuFrame()
     {
         var mgr = Build(4);
         EatFood eat = mgr.eatFood;
@@ -212,7 +212,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M3_BitesInsideTheBoxEatUntilEatOverValue()
+    public void BitesInsideTheBoxEatUntilEatOverValue()
     {
         var mgr = Build(0);
         EatFood eat = ReadyToEat(mgr, 0.17f);
@@ -235,7 +235,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M3_EatAgainResetsAndToMenuShowsTheMenu()
+    public void EatAgainResetsAndToMenuShowsTheMenu()
     {
         var mgr = Build(0);
         EatFood eat = ReadyToEat(mgr, 0.05f);
@@ -257,7 +257,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M4_CameraSavesTheMenuAsPng()
+    public void CameraSavesTheMenuAsPng()
     {
         var mgr = Build(0);
         string dir = Path.Combine(Path.GetTempPath(), "art5-" + Path.GetRandomFileName());
@@ -279,7 +279,7 @@ public class MakeFoodsTests : GameTest
     }
 
     [Fact]
-    public void M4_MenuNextLoadsSelectScene()
+    public void MenuNextLoadsSelectScene()
     {
         var mgr = Build(0);
         mgr.BtnEvent_MenuNext();

@@ -55,7 +55,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L3_StartPageIntroDropsTheLogoThenShowsBoardFoodsMistsButtonsAndParticlesToUpbeat()
+    public void StartPageIntroDropsTheLogoThenShowsBoardFoodsMistsButtonsAndParticlesToUpbeat()
     {
         var page = StartScene();
         Simulation.Step();
@@ -80,7 +80,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L3_StartLoadsTheCutsceneAfter085sInTheStoryModuleWithoutAnAdAndIgnoresASecondPress()
+    public void StartLoadsTheCutsceneAfter085sInTheStoryModuleWithoutAnAdAndIgnoresASecondPress()
     {
         var page = StartScene();
         Simulation.Run(3);
@@ -98,7 +98,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L4_CornerButtonsOpenTheShopAndTheRateWindowOnceEachAndThePrivacyPage()
+    public void CornerButtonsOpenTheShopAndTheRateWindowOnceEachAndThePrivacyPage()
     {
         Prefab<ShopManager>("Shop");
         Prefab<RateUSManager>("RateUs");
@@ -120,7 +120,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L5_CutscenePlaysPart1ThenSkipSnapsItPlaysPart2AndSkipAgainLoadsTheSelectScene()
+    public void CutscenePlaysPart1ThenSkipSnapsItPlaysPart2AndSkipAgainLoadsTheSelectScene()
     {
         Enter("Cutscene");
         var cut = Wire(Inactive<CutSceneManager>("CutSceneManager"));
@@ -154,7 +154,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L6_SelectIntroPopsTheFoodsInAndUnblocksTapsAfterTheRowHasMoved()
+    public void SelectIntroPopsTheFoodsInAndUnblocksTapsAfterTheRowHasMoved()
     {
         var select = SelectScene();
         Simulation.Step();
@@ -176,7 +176,7 @@ public class MenuTests : GameTest
     [InlineData(2, "Peanut butter cup ice cream", "peanutbuttercup")]
     [InlineData(3, "Rose ice cream", "rose")]
     [InlineData(4, "Watermelon ice cream", "watermelon")]
-    public void L6_TappingAFoodPlaysItsNameAndLoadsMakeFoodsInItsModuleAndASecondTapIsIgnored(int id, string clip, string food)
+    public void TappingAFoodPlaysItsNameAndLoadsMakeFoodsInItsModuleAndASecondTapIsIgnored(int id, string clip, string food)
     {
         var select = SelectScene();
         Simulation.Run(6);
@@ -191,7 +191,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L6_HomeLoadsTheStartSceneInTheHomeModuleAskingForAnAd()
+    public void HomeLoadsTheStartSceneInTheHomeModuleAskingForAnAd()
     {
         var select = SelectScene();
         Simulation.Run(6);
@@ -204,7 +204,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L7_BackOnTheSelectSceneWithTheRateCountAt2TheRateWindowOpensUnderCanvasOnce()
+    public void BackOnTheSelectSceneWithTheRateCountAt2TheRateWindowOpensUnderCanvasOnce()
     {
         Prefab<RateUSManager>("RateUs");
         MyUtil.rateUsCount = 2;
@@ -219,7 +219,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L7_TheSecondFoodTapCountsToTwoButThePromptWaitsForTheReturnToTheSelectScene()
+    public void TheSecondFoodTapCountsToTwoButThePromptWaitsForTheReturnToTheSelectScene()
     {
         Prefab<RateUSManager>("RateUs");
         MyUtil.rateUsCount = 1;
@@ -234,7 +234,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L8_WhyShowsTheTipsAndSureAsksTheStoreRatingAndClosesTheWindow()
+    public void WhyShowsTheTipsAndSureAsksTheStoreRatingAndClosesTheWindow()
     {
         Prefab<RateUSManager>("RateUs");
         Transform canvas = CanvasWithMask();
@@ -255,7 +255,7 @@ public class MenuTests : GameTest
     }
 
     [Fact]
-    public void L8_YesRatesAndClosesAfterTheTipsAndTheReopenedWindowClosesOnNotNowWithoutRating()
+    public void YesRatesAndClosesAfterTheTipsAndTheReopenedWindowClosesOnNotNowWithoutRating()
     {
         Prefab<RateUSManager>("RateUs");
         Transform canvas = CanvasWithMask();

@@ -7,7 +7,7 @@ using Xunit;
 public class PeanutRecipeTests : GameTest
 {
     [Fact]
-    public void R3_1_SugarButterMilkAndCheeseGoInAndNextShowsStep2()
+    public void Step1_SugarButterMilkAndCheeseGoInAndNextShowsStep2()
     {
         var p = Recipe();
         var s = Step1(p);
@@ -42,7 +42,7 @@ public class PeanutRecipeTests : GameTest
     }
 
     [Fact]
-    public void R3_2_TheMixerStirsUntilTheBarIsFullAndNextShowsStep3()
+    public void Step2_TheMixerStirsUntilTheBarIsFullAndNextShowsStep3()
     {
         var p = Recipe();
         var s = Step2(p);
@@ -71,7 +71,7 @@ public class PeanutRecipeTests : GameTest
     }
 
     [Fact]
-    public void R3_3_MachinePartsGoOnIn_Order1_2_3AndNextShowsStep4()
+    public void Step3_MachinePartsGoOnIn_Order1_2_3AndNextShowsStep4()
     {
         var p = Recipe();
         var s = Step3(p);
@@ -90,7 +90,7 @@ public class PeanutRecipeTests : GameTest
     }
 
     [Fact]
-    public void R3_3_APartDroppedOutOfOrderIsIgnored()
+    public void Step3_APartDroppedOutOfOrderIsIgnored()
     {
         var p = Recipe();
         var s = Step3(p);
@@ -108,7 +108,7 @@ public class PeanutRecipeTests : GameTest
     }
 
     [Fact]
-    public void R3_4_PourTheBowlAddThreeChocolatesRunTheMachineAndNextShowsStep5()
+    public void Step4_PourTheBowlAddThreeChocolatesRunTheMachineAndNextShowsStep5()
     {
         var p = Recipe();
         var s = Step4(p);
@@ -149,7 +149,7 @@ public class PeanutRecipeTests : GameTest
     }
 
     [Fact]
-    public void R3_5_CupScoopsDecorationLidThenMenuPictureAndEating()
+    public void Step5_CupScoopsDecorationLidThenMenuPictureAndEating()
     {
         var p = Recipe();
         var s = Step5(p);
@@ -189,7 +189,7 @@ public class PeanutRecipeTests : GameTest
     // ---- helpers: the objects the scene holds for the recipe ----
 
     /// <summary>The recipe root with its five step objects (hidden) and the MakeFoodsMgr beside it
-    /// (awake; its own Start, food list and lock, is job M1).</summary>
+    /// (awake; its own Start, food list and lock, is off).</summary>
     static PeanutIcecream Recipe()
     {
         Make("MakeFoodsMgr").AddComponent<MakeFoodsMgr>().enabled = false;

@@ -6,7 +6,7 @@ using Xunit;
 public class WatermelonRecipeTests : GameTest
 {
     [Fact]
-    public void R5_Step1_SwipeOpensTheShellThreeCutsByDragOrTapShowNextWhichStartsStep2()
+    public void Step1_SwipeOpensTheShellThreeCutsByDragOrTapShowNextWhichStartsStep2()
     {
         var mgr = Mgr();
         var melon = Melon(true);
@@ -47,7 +47,7 @@ public class WatermelonRecipeTests : GameTest
     }
 
     [Fact]
-    public void R5_Step2_DragScoopingBothHalvesFillsTheBarFiveChipsShowNextWhichStartsStep3()
+    public void Step2_DragScoopingBothHalvesFillsTheBarFiveChipsShowNextWhichStartsStep3()
     {
         var mgr = Mgr();
         var melon = Melon(false);
@@ -83,7 +83,7 @@ public class WatermelonRecipeTests : GameTest
     }
 
     [Fact]
-    public void R5_Step2_TappingTheSpoonScoopsBothHalvesAndBringsTheChipPlate()
+    public void Step2_TappingTheSpoonScoopsBothHalvesAndBringsTheChipPlate()
     {
         var mgr = Mgr();
         var melon = Melon(false);
@@ -108,7 +108,7 @@ public class WatermelonRecipeTests : GameTest
     }
 
     [Fact]
-    public void R5_Step3_TapLowersAMachineTheRowDragRaisesItTheHandlePoursThatFlavourForStep4()
+    public void Step3_TapLowersAMachineTheRowDragRaisesItTheHandlePoursThatFlavourForStep4()
     {
         var mgr = Mgr();
         var melon = Melon(false);
@@ -146,7 +146,7 @@ public class WatermelonRecipeTests : GameTest
     }
 
     [Fact]
-    public void R5_Step3_TappingThePouredMachineAgainLowersItAgain()
+    public void Step3_TappingThePouredMachineAgainLowersItAgain()
     {
         Mgr();
         var melon = Melon(false);
@@ -165,7 +165,7 @@ public class WatermelonRecipeTests : GameTest
     }
 
     [Fact]
-    public void R5_Step4_DecoratesCreamAndBoatUnderShipMaskNextTakesTheMenuPictureAndEats()
+    public void Step4_DecoratesCreamAndBoatUnderShipMaskNextTakesTheMenuPictureAndEats()
     {
         var mgr = Mgr();
         var melon = Melon(false);
