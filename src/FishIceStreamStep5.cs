@@ -139,9 +139,9 @@ public class FishIceStreamStep5 : MonoBehaviour
     /// <param name="left"></param>
     public void PaintAnimi(Transform t, Vector2 startPos1, Vector2 startPos2, bool left)
     {
-        Image img = left ? this.butterLeft : this.butterRight;
+        Image img = left ? butterLeft : butterRight;
         Vector2 startPos = t.name == "spray" ? startPos1 : startPos2;
-        Vector2 oldPos = t.name == "spray" ? this.oldPos1 : this.oldPos2;
+        Vector2 oldPos = t.name == "spray" ? oldPos1 : oldPos2;
         t.localPosition = startPos;
         Tweener scaleTweener = t.DOLocalMoveY(-198, 0.8f);
         scaleTweener.SetLoops(_paintTimes, LoopType.Yoyo);

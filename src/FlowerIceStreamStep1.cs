@@ -237,7 +237,7 @@ public class FlowerIceStreamStep1 : MonoBehaviour {
     {
         flowerIceCream.steps[0].SetActive(false);
         flowerIceCream.steps[1].SetActive(true);
-        DG.Tweening.DOTween.KillAll();
+        DOTween.KillAll();
     }
 
 

@@ -271,7 +271,7 @@ public class FlowerIceStreamStep2 : MonoBehaviour
     {
         flowerIceCream.steps[1].SetActive(false);
         flowerIceCream.steps[2].SetActive(true);
-        DG.Tweening.DOTween.KillAll();
+        DOTween.KillAll();
     }
 
 

@@ -127,7 +127,7 @@ public class FlowerIceStreamStep4 : MonoBehaviour
     /// </summary>
     private void HandPromptRoate(bool show)
     {
-        handPrompt.transform.localScale = (Vector2)new Vector2(0.5f, 0.5f);
+        handPrompt.transform.localScale = new Vector2(0.5f, 0.5f);
         handPrompt.SetActive(show);
         Tweener tweeen = handPrompt.transform.GetChild(0).DOLocalRotate(new Vector3(0, 0, -100), 1.2f).SetDelay(0.5f).SetLoops(-1, LoopType.Yoyo);
         if (show)
@@ -337,7 +337,7 @@ public class FlowerIceStreamStep4 : MonoBehaviour
     /// </summary>
     private void OnMixerBeginDrag(UGUIDrag drag, PointerEventData eventData)
     {
-        if (MakeFoodsMgr.instnce.mStep == (int)MixType.type_Mixer)
+        if (MakeFoodsMgr.instnce.mStep == 1)
         {
             MyUtil.PlayOnceM("Hit");
             MyUtil.PlayOnceM("Great choice", 0.5f);

@@ -237,7 +237,7 @@ public class GlassicStep8 : MonoBehaviour
         MyUtil.Showobject(loading, true);
         if (_playLoading == true)
         {
-            imgFill.fillAmount += (0.0625f);
+            imgFill.fillAmount += 0.0625f;
         }
         if (imgFill.fillAmount == 0.25f)
         {

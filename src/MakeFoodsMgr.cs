@@ -113,7 +113,7 @@ public class MakeFoodsMgr : MonoBehaviour {
             MyUtil.PlayBGM("Let's Play Together");
     }
 
-    public void ShowTips(string s, UnityEngine.Events.UnityAction ok, UnityEngine.Events.UnityAction cancle)
+    public void ShowTips(string s, UnityAction ok, UnityAction cancle)
     {
         tipsMask.gameObject.SetActive(true);
         if (tips == null)

@@ -384,7 +384,7 @@ public class MyUtil : MonoBehaviour
                 {
                     if (!PluginManager.Instance.IsAdRemovedByIAP)
                     {
-                        isAdPlayed = PluginManager.Instance.adsPlugin.ShowAd(2722);
+                        isAdPlayed = PluginManager.Instance.adsPlugin.ShowAd((int)AdType.AdTypeInterstitialAds);
                     }
                 }
             }

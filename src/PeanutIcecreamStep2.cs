@@ -279,7 +279,7 @@ public class PeanutIcecreamStep2 : MonoBehaviour
 
     private void OnMixerBeginDrag(UGUIDrag drag, PointerEventData eventData)
     {
-        if (MakeFoodsMgr.instnce.mStep == (int)MixType.type_Mixer)
+        if (MakeFoodsMgr.instnce.mStep == 1)
         {
             MyUtil.PlayOnceM("Hit");
             MyUtil.PlayOnceM("Great choice", 0.5f);

@@ -13,7 +13,7 @@ public class RateUSManager : MonoBehaviour
 
     public GameObject mask;
 
-    private DG.Tweening.Tweener _twShow;
+    private Tweener _twShow;
     private void Start()
     {
         Init();

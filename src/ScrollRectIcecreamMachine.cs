@@ -9,10 +9,10 @@ public class ScrollRectIcecreamMachine : ScrollRect {
         switch (MakeFoodsMgr.instnce.foodID)
         {
             case 1:
-                base.transform.parent.parent.GetComponent<FishIceStreamStep7>().OnBeginDrag();
+                transform.parent.parent.GetComponent<FishIceStreamStep7>().OnBeginDrag();
                 break;
             case 4:
-                base.transform.parent.parent.GetComponent<WatermelonStep3>().OnBeginDrag();
+                transform.parent.parent.GetComponent<WatermelonStep3>().OnBeginDrag();
                 break;
         }
         

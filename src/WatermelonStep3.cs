@@ -169,8 +169,8 @@ public class WatermelonStep3 : MonoBehaviour {
 		MyUtil.PlayOnceM("Hit",0,1);
 	}
 	public void BtnEvent_Next(){
-		MyUtil.Showobject(this.watermelonScript.steps[2].transform,false);
-		MyUtil.Showobject(this.watermelonScript.steps[3].transform,true);
+		MyUtil.Showobject(watermelonScript.steps[2].transform,false);
+		MyUtil.Showobject(watermelonScript.steps[3].transform,true);
 		// Stops every running tween, not only the ones this step started.
 		DOTween.KillAll();
 	}
