@@ -269,9 +269,9 @@ public class DecorateMgr : MonoBehaviour
             {
                 if (_itemID == 11 || _itemID == 12)
                 {
-                    int ve = left ? 45 : -45;
-                    CreateOneItem(root, pos, _itemID + "_0", ve, false, mask, matName);
-                    CreateOneItem(root, pos, _itemID + "_1", ve, false, mask, matName);
+                    int maxAngle = left ? 45 : -45;
+                    CreateOneItem(root, pos, _itemID + "_0", maxAngle, false, mask, matName);
+                    CreateOneItem(root, pos, _itemID + "_1", maxAngle, false, mask, matName);
                     return;
                 }
             }
@@ -283,8 +283,8 @@ public class DecorateMgr : MonoBehaviour
         }
         else if (_type == 4)
         {
-            int ve = left ? Random.Range(0, 30) : Random.Range(-30, 0);
-            CreateOneItem(root, pos, _itemID.ToString(), ve, false, mask, matName);
+            int maxAngle = left ? Random.Range(0, 30) : Random.Range(-30, 0);
+            CreateOneItem(root, pos, _itemID.ToString(), maxAngle, false, mask, matName);
         }
         else
         {

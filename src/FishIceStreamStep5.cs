@@ -120,12 +120,12 @@ public class FishIceStreamStep5 : MonoBehaviour
     {
         handPrompt.localScale = new Vector2(0.5f, 0.5f);
         handPrompt.gameObject.SetActive(show);
-        Tweener scaleTweener = handPrompt.GetChild(0).DOLocalRotate(new Vector3(0, 0, -85), 1.2f);
-        scaleTweener.SetDelay(0.5f);
-        scaleTweener.SetLoops(-1, LoopType.Yoyo);
+        Tweener rotateTweener = handPrompt.GetChild(0).DOLocalRotate(new Vector3(0, 0, -85), 1.2f);
+        rotateTweener.SetDelay(0.5f);
+        rotateTweener.SetLoops(-1, LoopType.Yoyo);
         if (show)
         {
-            scaleTweener.Play();
+            rotateTweener.Play();
         }
         else
         {
@@ -143,9 +143,9 @@ public class FishIceStreamStep5 : MonoBehaviour
         Vector2 startPos = t.name == "spray" ? startPos1 : startPos2;
         Vector2 oldPos = t.name == "spray" ? oldPos1 : oldPos2;
         t.localPosition = startPos;
-        Tweener scaleTweener = t.DOLocalMoveY(-198, 0.8f);
-        scaleTweener.SetLoops(_paintTimes, LoopType.Yoyo);
-        scaleTweener.OnStart(() =>
+        Tweener moveTweener = t.DOLocalMoveY(-198, 0.8f);
+        moveTweener.SetLoops(_paintTimes, LoopType.Yoyo);
+        moveTweener.OnStart(() =>
         {
             if (t.name == "spray")
             {
@@ -161,7 +161,7 @@ public class FishIceStreamStep5 : MonoBehaviour
             sprayOut.DOScale(Vector2.one, 0.85f).SetLoops(-1, LoopType.Restart);
             StartCoroutine(ButterAlpha(img));
         });
-        scaleTweener.OnComplete(() =>
+        moveTweener.OnComplete(() =>
         {
             sprayOut.DOPause();
             sprayOut.localScale = Vector3.zero;
@@ -238,9 +238,9 @@ public class FishIceStreamStep5 : MonoBehaviour
     {
         MyUtil.PlayOnceM("Tools slide in and out", 0);
         bowl.gameObject.SetActive(true);
-        Tweener scaleTweener = spoon.transform.DOLocalMoveX(45, 0.85f);
-        scaleTweener.SetDelay(0.35f);
-        scaleTweener.OnComplete(() =>
+        Tweener moveTweener = spoon.transform.DOLocalMoveX(45, 0.85f);
+        moveTweener.SetDelay(0.35f);
+        moveTweener.OnComplete(() =>
         {
             handPromptClick.gameObject.SetActive(true);
         });
@@ -254,13 +254,13 @@ public class FishIceStreamStep5 : MonoBehaviour
         MakeFoodsMgr.instnce.NextmStep();
         handPromptClick.gameObject.SetActive(false);
         spoon.transform.DOLocalRotate(new Vector3(0, 0, 33), 0.8f);
-        Tweener scaleTweener = spoon.transform.DOLocalMoveY(125, 0.85f);
-        scaleTweener.SetDelay(0.35f);
-        scaleTweener.OnStart(() =>
+        Tweener moveTweener = spoon.transform.DOLocalMoveY(125, 0.85f);
+        moveTweener.SetDelay(0.35f);
+        moveTweener.OnStart(() =>
         {
             spoon.transform.SetSiblingIndex(0);
         });
-        scaleTweener.OnComplete(() =>
+        moveTweener.OnComplete(() =>
         {
             MyUtil.PlayOnceM("Spoon ice cream", 0);
             spoon.transform.DOLocalRotate(Vector3.zero, 0.8f);
@@ -280,8 +280,8 @@ public class FishIceStreamStep5 : MonoBehaviour
     public void SpoonDropOut(Transform spoon, Vector2 pos, bool left)
     {
         spoon.localPosition = pos;
-        Tweener scaleTweener = spoon.transform.DOLocalRotate(new Vector3(0, 0f, 45), 1.5f);
-        scaleTweener.OnStart(() =>
+        Tweener rotateTweener = spoon.transform.DOLocalRotate(new Vector3(0, 0f, 45), 1.5f);
+        rotateTweener.OnStart(() =>
         {
             MyUtil.PlayOnceM("Pouring sauce", 0);
             if (left) StartCoroutine(ButterAlpha(foodLeft, 0.1f));

@@ -19,7 +19,7 @@ public class ScreenCaptureRect : MonoBehaviour
 {
 	public Vector2 captureOffset = Vector2.zero;
 	/// <summary>
-	/// Multiplied by 100 in Test to give the box size in screen pixels, so 0.5 gives 50 px.
+	/// Multiplied by 100 in CaptureToOutputs to give the box size in screen pixels, so 0.5 gives 50 px.
 	/// </summary>
 	public Vector2 captureSize = new Vector2(0.5f, 0.5f); //单位米
 	public Camera renderCamera;
@@ -35,7 +35,7 @@ public class ScreenCaptureRect : MonoBehaviour
 
 	public Transform[] captureList;
     /// <summary>
-    /// Set after the first Test so output objects are rescaled only once; ClearAllCaptureTarget
+    /// Set after the first CaptureToOutputs so output objects are rescaled only once; ClearAllCaptureTarget
     /// resets it.
     /// </summary>
     bool scaleOnce;
@@ -93,7 +93,7 @@ public class ScreenCaptureRect : MonoBehaviour
 			}
 			setLayer(target, LayerMask.NameToLayer("food"));
 		}
-        Texture2D ret = Test();
+        Texture2D ret = CaptureToOutputs();
 
 
         int n = 0;
@@ -165,7 +165,7 @@ public class ScreenCaptureRect : MonoBehaviour
 
 
 
-    Texture2D Test()
+    Texture2D CaptureToOutputs()
     {
         Vector2 realSize = captureSize * 100;
         Rect rect = new Rect(0, 0, Screen.width, Screen.height);
@@ -204,14 +204,14 @@ public class ScreenCaptureRect : MonoBehaviour
         if (outPutSprites != null)
         {
             // Creates a new sprite each call, with a centred pivot and 100 pixels per unit.
-            Sprite set = Sprite.Create(tex,
+            Sprite sprite = Sprite.Create(tex,
                       new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
-            _lastCapture.Add(set);
+            _lastCapture.Add(sprite);
             // The rescale multiplies the current scale, so repeating it would compound on every
             // capture; scaleOnce limits it to the first capture after a reset.
             foreach (var item in outPutSprites)
             {
-                item.sprite = set;
+                item.sprite = sprite;
                 if (!scaleOnce)
                 {
                     var scale = item.transform.localScale;
@@ -224,10 +224,10 @@ public class ScreenCaptureRect : MonoBehaviour
 
         if (outPutSprite != null)
         {
-            Sprite set = Sprite.Create(tex,
+            Sprite sprite = Sprite.Create(tex,
                       new Rect(0, 0, tex.width, tex.height), Vector2.one * 0.5f, 100);
-            _lastCapture.Add(set);
-            outPutSprite.sprite = set;
+            _lastCapture.Add(sprite);
+            outPutSprite.sprite = sprite;
             if (!scaleOnce)
             {
                 var scale = outPutSprite.transform.localScale;
@@ -290,7 +290,7 @@ public class ScreenCaptureRect : MonoBehaviour
         camera.Render();
 
         // ReadPixels reads from the active render texture, and because that texture is
-        // screen-sized, the screen-space rectangle from Test applies directly.
+        // screen-sized, the screen-space rectangle from CaptureToOutputs applies directly.
         RenderTexture.active = renderTexture;
         Texture2D screenShot = new Texture2D((int)rect.width, (int)rect.height, TextureFormat.RGBA32 , false);
         screenShot.ReadPixels(rect, 0, 0, false);

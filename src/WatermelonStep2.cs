@@ -402,9 +402,9 @@ public class WatermelonStep2 : MonoBehaviour
     /// <param name="eventData"></param>
     private void OnSpoonDrag(UGUIDrag drag, PointerEventData eventData)
     {
-        Vector3 vv = Camera.main.WorldToScreenPoint(spoon.transform.position);
-        int j = vv.x > Screen.width / 2 ? 1 : -1;
-        spoon.transform.localScale = new Vector3(j, 1, 1);
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(spoon.transform.position);
+        int side = screenPos.x > Screen.width / 2 ? 1 : -1;
+        spoon.transform.localScale = new Vector3(side, 1, 1);
 
 
 
@@ -421,7 +421,7 @@ public class WatermelonStep2 : MonoBehaviour
             {
                 _curP.Play();//播放粒子
             }
-            if (j == 1 && _rightDragCount < 100)//右边
+            if (side == 1 && _rightDragCount < 100)//右边
             {
                 _rightDragCount++;
             }
@@ -430,7 +430,7 @@ public class WatermelonStep2 : MonoBehaviour
                 pRight.Stop();
             }
 
-            if (j == -1 && _leftDragCount < 100)//左边
+            if (side == -1 && _leftDragCount < 100)//左边
             {
                 _leftDragCount++;
             }
@@ -463,9 +463,9 @@ public class WatermelonStep2 : MonoBehaviour
     {
         //关闭缩放特效
         _dragSpoon.dragChangeScale = 0;
-        Vector3 vv = Camera.main.WorldToScreenPoint(spoon.transform.position);
-        int j = vv.x > Screen.width / 2 ? 1 : -1;
-        spoon.transform.localScale = new Vector3(j, 1, 1);
+        Vector3 screenPos = Camera.main.WorldToScreenPoint(spoon.transform.position);
+        int side = screenPos.x > Screen.width / 2 ? 1 : -1;
+        spoon.transform.localScale = new Vector3(side, 1, 1);
 
 
     }

@@ -95,8 +95,8 @@ public class WatermelonStep3 : MonoBehaviour {
 		_nowIndex = index;
 		// Each machine lies 266 further along, so index 0 gives 1460, index 5 gives 130 and index
 		// 11 gives -1466.
-		float poy = 1460 - index * 266;
-		content.DOLocalMoveX(poy,0.85f);
+		float xPos = 1460 - index * 266;
+		content.DOLocalMoveX(xPos,0.85f);
 		MachineDown(_nowDown,index);
 	}
 
